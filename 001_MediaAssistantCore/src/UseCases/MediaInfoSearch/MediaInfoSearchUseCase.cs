@@ -160,11 +160,11 @@ namespace MediaAssistant.Core.UseCases.MediaInfoSearch
             {
                 // The media is known locally but not on the printer; it is still marked outdated
                 // when the server copy is newer.
-                return emxInfo.TimeStamp.ToUniversalTime() < item.EmxUpdated.ToUniversalTime() ? SearchRecordStatusType.AcquiredLatestFailure : SearchRecordStatusType.Acquired;
+                return emxInfo.TimeStamp.ToUniversalTime() < item.EmxUpdated.ToUniversalTime() ? SearchRecordStatusType.UpdateAvailable : SearchRecordStatusType.NotRegistered;
             }
             else
             {
-                return emxInfo.TimeStamp.ToUniversalTime() < item.EmxUpdated.ToUniversalTime() ? SearchRecordStatusType.LatestFailure : SearchRecordStatusType.Latest;
+                return emxInfo.TimeStamp.ToUniversalTime() < item.EmxUpdated.ToUniversalTime() ? SearchRecordStatusType.UpdateAvailable : SearchRecordStatusType.Registered;
             }
         }
     }

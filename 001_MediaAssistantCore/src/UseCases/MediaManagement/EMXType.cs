@@ -12,6 +12,10 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
         EMX,
         EMY,
         EMYv2,
-        EPML
+        EPML,
+        /// <summary>
+        /// EMXファイルを持たないプリンターのメディア
+        /// </summary>
+        NONE
     }
 }

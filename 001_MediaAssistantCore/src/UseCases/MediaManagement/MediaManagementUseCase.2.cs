@@ -145,7 +145,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                 // the sync fails, so the caller can still select the copy.
                 case EmxPrinterError.NoError:
                     var syncResult = await printer.SyncMediaAsync(true);
-                    return Result.New(syncResult ? MediaManagementErrors.NoError : MediaManagementErrors.SyncError, result.Value);
+                    return Result.New(syncResult ? MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError, result.Value);
             }
         }
         /// <summary>
@@ -203,7 +203,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                     // The cache is synced without forcing, unlike clone and import, which force
                     // it.
                     return (await printer.SyncMediaAsync(false) ?
-                        MediaManagementErrors.NoError : MediaManagementErrors.SyncError);
+                        MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError);
                 default:
                     return MediaManagementErrors.PrinterConnectionError;
             }
@@ -238,7 +238,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             }
             bool syncresult = await printer.SyncMediaAsync(true);
 
-            return syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.SyncError;
+            return syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError;
         }
         /// <summary>
         /// PCのみのメディアを削除します。
@@ -263,7 +263,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             var syncResult = await printer.SyncMediaAsync(true);
             // A connection error from that probe is reported even when the local delete and the
             // sync succeeded.
-            return (isConnectedPrinter.Error == EmxPrinterError.PrinterConnection) ? MediaManagementErrors.PrinterConnectionError : (syncResult ? MediaManagementErrors.NoError : MediaManagementErrors.SyncError);
+            return (isConnectedPrinter.Error == EmxPrinterError.PrinterConnection) ? MediaManagementErrors.PrinterConnectionError : (syncResult ? MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError);
         }
         /// <summary>
         /// プリンターに差し込まれている機種が対応機種の場合に、指定したEMXIDのメディアを編集します。
@@ -313,7 +313,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
 
             // ret.Value is the EMXID of the copy when the dialog asked for one, otherwise the
             // edited EMXID.
-            return Result.New(syncResult ? MediaManagementErrors.NoError : MediaManagementErrors.SyncError, ret.Value);
+            return Result.New(syncResult ? MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError, ret.Value);
         }
         /// <summary>
         /// プリンターに差し込まれている機種が対応機種の場合に、指定したEMXIDのメディアをダウンロードします。
@@ -357,7 +357,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             {
                 // The server is queried by EMXID, region and the printer's query parameter. All
                 // other filters are left null.
-                var resultList = await this._contentServerAccessor.GetMediaListAPI(null, Settings.Region, null, null, null, null, (uint?)emxId, new string[] { printer.QueryParam });
+                var resultList = await this._contentServerAccessor.GetMediaListAPI(null, Settings.Region, null, null, null, null, (uint?)emxId, new string[] { printer.QueryParam }, null, null);
                 // Only the first matching record is used, even if several match.
                 var result = resultList.Records.FirstOrDefault();
                 if (result != null)
@@ -703,7 +703,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             }
             var syncresult = await printer.SyncMediaAsync(true);
             // The returned ID is read from the first selected file, not from the temp copies.
-            return Result.New(syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.SyncError, (uint?)printer.GetEmxID(selectedFiles[0]));
+            return Result.New(syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError, (uint?)printer.GetEmxID(selectedFiles[0]));
         }
         public async Task<MediaManagementErrors> ImportSelectedMediaAsync(IEmxPrinter printer, ObservableCollection<IEmxPrinter> printers, bool isForceImport, uint mediaID)
         {
@@ -817,7 +817,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                 return MediaManagementErrors.ImportError;
             }
             var syncresult = await printer.SyncMediaAsync(true);
-            return (syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.SyncError);
+            return (syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError);
         }
         /// <summary>
         /// プリンターに差し込まれている機種が対応機種の場合に、指定したメディア情報リストのデータをインポートします。
@@ -890,7 +890,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                 return MediaManagementErrors.ImportError;
             }
             var syncresult = await printer.SyncMediaAsync(true);
-            return (syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.SyncError);
+            return (syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError);
         }
         public async Task<Result<MediaManagementErrors, uint?>> GetSelectedMediaAsync(IEmxPrinter printer, ObservableCollection<IEmxPrinter> printers, uint emxId)
         {
@@ -913,7 +913,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             }
 
             var syncresult = await printer.SyncMediaAsync(true);
-            return Result.New(syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.SyncError);
+            return Result.New(syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError);
         }
         /// <summary>
         /// 登録されているメディアをすべて削除する
@@ -928,7 +928,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                 return MediaManagementErrors.PrinterConnectionError;
             }
             var syncResult = await printer.SyncMediaAsync(false);
-            return (syncResult ? MediaManagementErrors.NoError : MediaManagementErrors.SyncError);
+            return (syncResult ? MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError);
         }
         #endregion
         #region private

@@ -172,11 +172,11 @@ namespace MediaAssistant.Core.UseCases.MediaSearch
             {
                 // The timestamps are compared in UTC, so a local copy older than the server's
                 // EmxUpdated is reported as outdated.
-                return emxInfo.TimeStamp.ToUniversalTime() < item.EmxUpdated.ToUniversalTime() ? SearchRecordStatusType.AcquiredLatestFailure : SearchRecordStatusType.Acquired;
+                return emxInfo.TimeStamp.ToUniversalTime() < item.EmxUpdated.ToUniversalTime() ? SearchRecordStatusType.UpdateAvailable : SearchRecordStatusType.NotRegistered;
             }
             else
             {
-                return emxInfo.TimeStamp.ToUniversalTime() < item.EmxUpdated.ToUniversalTime() ? SearchRecordStatusType.LatestFailure : SearchRecordStatusType.Latest;
+                return emxInfo.TimeStamp.ToUniversalTime() < item.EmxUpdated.ToUniversalTime() ? SearchRecordStatusType.UpdateAvailable : SearchRecordStatusType.Registered;
             }
         }
     }

@@ -25,7 +25,7 @@ namespace MediaAssistant.Core.UseCases.PrinterEnumration
     {
         public delegate void DefaultMediaSettingsCallback(string printer, int completed, int total);
 
-        private static readonly ILogger logger = LoggerService.LoggerService.GetLogger();
+        private static readonly ILogger logger = LoggerService.GetLogger();
 
         private IEnumPrinterService _enumPrinterService;
         private IEnumerable<EnumPrinterItem> _printers;
@@ -153,7 +153,7 @@ namespace MediaAssistant.Core.UseCases.PrinterEnumration
                             if (epmlSeries == printer.EmxSeries)
                             {
                                 var restore = await _mediaManagementuseCase.RestoreMediaAsync(printer, id);
-                                if (restore == MediaManagementError.NoError && !printer.CheckOriginalTypeTag(file))
+                                if (restore == MediaManagementErrors.NoError && !printer.CheckOriginalTypeTag(file))
                                 {
                                     media = await printer.RegisterEmxMediaAsync(stream, null, false, false, completed);
                                 }
