@@ -42,7 +42,7 @@ namespace MediaAssistant.Printers
             // Only the first option entry is checked. PS_option equal to 1 means the unit is
             // present, and any error counts as absent.
             var getOptionResult = await PrinterIF.EP_GetStatusOptionAsync(_handle);
-            return getOptionResult.Error == EP_Error.Success
+            return getOptionResult.Error == EP_Error.NoError
                    && getOptionResult.Value.First().PS_option == 1;
         }
 
@@ -65,7 +65,7 @@ namespace MediaAssistant.Printers
         protected void SetStandardMediaMechaParamFromEmx(ref MechaParamP75 standardMechaParam)
         {
             var result = EmxSdk.GetEMXInfo(Series, standardMechaParam.MediaID, out MechaParamP75 mechaParam);
-            if (result == EMXResult.Succeeded)
+            if (result == EMXResult.OK)
             {
                 // The name read from the printer is written into the EMX record before that record
                 // replaces the printer one. That way the printer's media name survives, while the
@@ -85,7 +85,7 @@ namespace MediaAssistant.Printers
         protected void SetVendorNameFromEmx(ref MechaParamP75 userMechaParam)
         {
             var result = EmxSdk.GetEMXInfo(Series, userMechaParam.MediaID, out MechaParamP75 mechaParam);
-            if (result == EMXResult.Succeeded)
+            if (result == EMXResult.OK)
             {
                 // Only Vendor is taken from the EMX data. Every other user-media field keeps the
                 // value read from the printer.
@@ -98,7 +98,7 @@ namespace MediaAssistant.Printers
             // uint.MaxValue is passed as the ID when the whole list of media is wanted, as opposed
             // to the single-ID lookups below.
             var getParamResult = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP75>(_handle, uint.MaxValue, EP_MediaType.StandardMediaP75);
-            if (getParamResult.Error == EP_Error.Success)
+            if (getParamResult.Error == EP_Error.NoError)
             {
                 for (int mediaIndex = 0; mediaIndex < getParamResult.Value.Length; mediaIndex++)
                 {
@@ -116,7 +116,7 @@ namespace MediaAssistant.Printers
         protected override async Task<Result<EmxPrinterError, CPBCommon[]>> GetUserMediaMechaParamListAsync()
         {
             var getParamResult = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP75>(_handle, uint.MaxValue, EP_MediaType.UserMediaP75);
-            if (getParamResult.Error == EP_Error.Success)
+            if (getParamResult.Error == EP_Error.NoError)
             {
                 for (int mediaIndex = 0; mediaIndex < getParamResult.Value.Length; mediaIndex++)
                 {
@@ -130,9 +130,9 @@ namespace MediaAssistant.Printers
         protected override async Task<Result<EmxPrinterError, CPBCommon>> GetMediaInfoIDAsync(uint emxId)
         {
             var getStandardMediaResult = await PrinterIF.EP_GetStandardMediaSummaryAsync(_handle);
-            if (getStandardMediaResult.Error != EP_Error.Success)
+            if (getStandardMediaResult.Error != EP_Error.NoError)
             {
-                return Result.New(EmxPrinterError.ErrorGetStandardMediaSummary, (CPBCommon)null);
+                return Result.New(EmxPrinterError.GetMedia, (CPBCommon)null);
             }
 
             // Standard media are told apart by ID membership in the printer's standard summary.
@@ -153,9 +153,9 @@ namespace MediaAssistant.Printers
         protected override async Task<Result<EmxPrinterError, CPBCommon>> GetMediaInfoIDOnPrinterAsync(uint emxId)
         {
             var getStandardMediaResult = await PrinterIF.EP_GetStandardMediaSummaryAsync(_handle);
-            if (getStandardMediaResult.Error != EP_Error.Success)
+            if (getStandardMediaResult.Error != EP_Error.NoError)
             {
-                return Result.New(EmxPrinterError.ErrorGetStandardMediaSummary, (CPBCommon)null);
+                return Result.New(EmxPrinterError.GetMedia, (CPBCommon)null);
             }
 
             var isStandardMedia = getStandardMediaResult.Value.Any(o => o == emxId);
@@ -175,7 +175,7 @@ namespace MediaAssistant.Printers
         {
             var getMediaParamResult = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP75>(
                     _handle, emxId, EP_MediaType.StandardMediaP75);
-            if (getMediaParamResult.Error != EP_Error.Success)
+            if (getMediaParamResult.Error != EP_Error.NoError)
             {
                 return Result.New(ToEmxPrinterError(getMediaParamResult.Error), (CPBCommon)null);
             }
@@ -184,25 +184,25 @@ namespace MediaAssistant.Printers
             var mechaParam = getMediaParamResult.Value[0];
             SetStandardMediaMechaParamFromEmx(ref mechaParam);
 
-            return Result.New(EmxPrinterError.Success, (CPBCommon)mechaParam);
+            return Result.New(EmxPrinterError.NoError, (CPBCommon)mechaParam);
         }
 
         protected override async Task<Result<EmxPrinterError, CPBCommon>> GetUserMediaMechaParamAsync(uint emxId)
         {
             var getMediaParamResult = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP75>(_handle, emxId, EP_MediaType.UserMediaP75);
-            if (getMediaParamResult.Error == EP_Error.Success)
+            if (getMediaParamResult.Error == EP_Error.NoError)
             {
                 var mp = getMediaParamResult.Value[0];
                 SetVendorNameFromEmx(ref mp);
-                return Result.New(EmxPrinterError.Success, (CPBCommon)mp);
+                return Result.New(EmxPrinterError.NoError, (CPBCommon)mp);
             }
             else if (getMediaParamResult.Error == EP_Error.NotFound)
             {
                 var result = EmxSdk.GetEMXInfo(Series, emxId, out MechaParamP75 mp);
-                if (result == EMXResult.Succeeded)
+                if (result == EMXResult.OK)
                 {
                     SetVendorNameFromEmx(ref mp);
-                    return Result.New(EmxPrinterError.Success, (CPBCommon)mp);
+                    return Result.New(EmxPrinterError.NoError, (CPBCommon)mp);
                 }
             }
 
@@ -216,11 +216,11 @@ namespace MediaAssistant.Printers
         protected async Task<Result<EmxPrinterError, CPBCommon>> GetUserMediaMechaParamOnPrinterAsync(uint emxId)
         {
             var getMediaParamResult = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP75>(_handle, emxId, EP_MediaType.UserMediaP75);
-            if (getMediaParamResult.Error == EP_Error.Success)
+            if (getMediaParamResult.Error == EP_Error.NoError)
             {
                 var mp = getMediaParamResult.Value[0];
                 SetVendorNameFromEmx(ref mp);
-                return Result.New(EmxPrinterError.Success, (CPBCommon)mp);
+                return Result.New(EmxPrinterError.NoError, (CPBCommon)mp);
             }
 
             return Result.New(ToEmxPrinterError(getMediaParamResult.Error), (CPBCommon)null);
@@ -269,12 +269,12 @@ namespace MediaAssistant.Printers
             // The result checked here is from the first EMX_INFO_1 lookup only. The profile and
             // mecha parameter lookups above are not checked, and infos[0] has already been read by
             // this point.
-            if (result != EMXResult.Succeeded)
+            if (result != EMXResult.OK)
             {
-                return Result.New(EmxPrinterError.ErrorGetEmx, (CPBCommon)null);
+                return Result.New(EmxPrinterError.GetMedia, (CPBCommon)null);
             }
 
-            return Result.New(EmxPrinterError.Success, (CPBCommon)mechaParam);
+            return Result.New(EmxPrinterError.NoError, (CPBCommon)mechaParam);
         }
 
         public async override Task<Result<EmxPrinterError, uint?>> EditMediaAsync(uint emxId, MechaParamInfoBase mechaParam,
@@ -294,16 +294,16 @@ namespace MediaAssistant.Printers
                 {
                     option = new OptionInfoP75()
                     {
-                        targetProfileType = targetProfileType.Value,
+                        targetProfileType = (PROFILE_TYPE)targetProfileType.Value,
                     };
 
                 }
                 // Editing below still uses emxId, not createdInfo.id. Only the re-read parameters
                 // come from the created entry.
                 var createResult = EmxSdk.CreateEMXFile(Series, emxId, EMX_CREATE_TYPE.P75, (MechaParamP75)convertedAppMechaParam, convertedProfiles, convertedProfiles.Length, option, out var createdInfo);
-                if (createResult != EMXResult.Succeeded)
+                if (createResult != EMXResult.OK)
                 {
-                    return Result.New(EmxPrinterError.ErrorCreateEmx);
+                    return Result.New(EmxPrinterError.CreateMedia);
                 }
 
                 var emxResult = GetEmxMechaParam(createdInfo.id);
@@ -329,7 +329,7 @@ namespace MediaAssistant.Printers
 
                 // This error check comes after the override block. The override only runs when
                 // Value is a MechaParamP75, so a failed read leaves nothing to change.
-                if (emxResult.Error != EmxPrinterError.Success)
+                if (emxResult.Error != EmxPrinterError.NoError)
                 {
                     return Result.New(emxResult.Error);
                 }
@@ -338,7 +338,7 @@ namespace MediaAssistant.Printers
             else
             {
                 var printerMechaParamResult = GetEmxMechaParam(emxId);
-                if (printerMechaParamResult.Error != EmxPrinterError.Success)
+                if (printerMechaParamResult.Error != EmxPrinterError.NoError)
                 {
                     return Result.New(printerMechaParamResult.Error);
                 }
@@ -357,15 +357,15 @@ namespace MediaAssistant.Printers
 
             // The current profile list is read back so EditEMXFile rewrites the parameters
             // alongside the profiles that already exist.
-            if (EmxSdk.GetEMXInfo(Series, emxId, out EMX_PROFILE_INFO_1[] emxInfos) != EMXResult.Succeeded)
+            if (EmxSdk.GetEMXInfo(Series, emxId, out EMX_PROFILE_INFO_1[] emxInfos) != EMXResult.OK)
             {
-                return Result.New(EmxPrinterError.ErrorEditEmx, (uint?)convertedMechaParam.MediaID);
+                return Result.New(EmxPrinterError.EditMedia, (uint?)convertedMechaParam.MediaID);
             }
 
             var editResult = EmxSdk.EditEMXFile(Series, emxId, convertedMechaParam, emxInfos, out var info);
-            if (editResult != EMXResult.Succeeded)
+            if (editResult != EMXResult.OK)
             {
-                return Result.New(EmxPrinterError.ErrorEditEmx, (uint?)convertedMechaParam.MediaID);
+                return Result.New(EmxPrinterError.EditMedia, (uint?)convertedMechaParam.MediaID);
             }
 
             // The printer is updated only if it already holds this ID as user media. If it does
@@ -373,9 +373,9 @@ namespace MediaAssistant.Printers
             if (isOnPrinterMedia)
             {
                 var getResult = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP75>(_handle, emxId, EP_MediaType.UserMediaP75);
-                if (getResult.Error != EP_Error.Success)
+                if (getResult.Error != EP_Error.NoError)
                 {
-                    return Result.New(EmxPrinterError.Success, (uint?)convertedMechaParam.MediaID);
+                    return Result.New(EmxPrinterError.NoError, (uint?)convertedMechaParam.MediaID);
                 }
 
                 //本体に送るメディア情報を登録
@@ -384,7 +384,7 @@ namespace MediaAssistant.Printers
             }
             else
             {
-                return Result.New(EmxPrinterError.Success, (uint?)convertedMechaParam.MediaID);
+                return Result.New(EmxPrinterError.NoError, (uint?)convertedMechaParam.MediaID);
             }
         }
 
@@ -396,7 +396,7 @@ namespace MediaAssistant.Printers
         public PROFILE_TYPE GetTargetProfileType(uint mediaID)
         {
             // When no option data is available, RGB is assumed as the target profile type.
-            if (EmxSdk.GetEMXInfo(Series, mediaID, out OptionInfoP75 option) != EMXResult.Succeeded)
+            if (EmxSdk.GetEMXInfo(Series, mediaID, out OptionInfoP75 option) != EMXResult.OK)
             {
                 return PROFILE_TYPE.RGB;
             }

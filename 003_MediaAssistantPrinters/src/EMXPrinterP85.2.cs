@@ -98,7 +98,7 @@ namespace MediaAssistant.Printers
             var result = await EmxPrinter.PrinterIF.EP_GetStatusOptionAsync(_handle);
             // The unit counts as fitted only when the status call succeeds and the first option
             // entry reports PS_option equal to 1; any other value or any error gives false.
-            return (result.Error == MediaAssistant.Printers.SDK.EP_Error.Success) && (result.Value.First().PS_option == 1);
+            return (result.Error == MediaAssistant.Printers.SDK.EP_Error.NoError) && (result.Value.First().PS_option == 1);
         }
         protected override MediaRecord CreateMediaRecord(CPBCommon mechaParam, EmxInfo emxInfo, bool isStandardMedia)
         {
@@ -122,7 +122,7 @@ namespace MediaAssistant.Printers
         {
             MediaAssistant.Printers.SDK.MechaParamP85 emxMechaParam;
 
-            if (MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, standardMechaParam.MediaID, out emxMechaParam) == EMXResult.Success)
+            if (MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, standardMechaParam.MediaID, out emxMechaParam) == EMXResult.OK)
             {
                 // The media name read from the printer is copied into the definition from the EMX
                 // file before the swap, so the printer's name survives while every other field
@@ -140,7 +140,7 @@ namespace MediaAssistant.Printers
         {
             MediaAssistant.Printers.SDK.MechaParamP85 emxMechaParam;
 
-            if (MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, userMechaParam.MediaID, out emxMechaParam) == EMXResult.Success)
+            if (MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, userMechaParam.MediaID, out emxMechaParam) == EMXResult.OK)
             {
                 userMechaParam.Vendor = emxMechaParam.Vendor;
             }
@@ -150,7 +150,7 @@ namespace MediaAssistant.Printers
             // uint.MaxValue is passed in place of a single id, and the reply is handled as a list
             // of every standard entry.
             var result = await EmxPrinter.PrinterIF.EP_GetMediaInfoIDAsync<MediaAssistant.Printers.SDK.MechaParamP85>(_handle, uint.MaxValue, MediaAssistant.Printers.SDK.EP_MediaType.StandardMediaP85);
-            if (result.Error == MediaAssistant.Printers.SDK.EP_Error.Success)
+            if (result.Error == MediaAssistant.Printers.SDK.EP_Error.NoError)
             {
                 // Entries are enriched only when the call succeeded; on error the raw value is
                 // passed on together with the mapped error.
@@ -167,7 +167,7 @@ namespace MediaAssistant.Printers
         {
             // Same whole-list request as for standard media, but against the user media table.
             var result = await EmxPrinter.PrinterIF.EP_GetMediaInfoIDAsync<MediaAssistant.Printers.SDK.MechaParamP85>(_handle, uint.MaxValue, MediaAssistant.Printers.SDK.EP_MediaType.UserMediaP85);
-            if(result.Error == MediaAssistant.Printers.SDK.EP_Error.Success)
+            if(result.Error == MediaAssistant.Printers.SDK.EP_Error.NoError)
             {
                 for (int i = 0; i < result.Value.Length; ++i)
                 {
@@ -181,9 +181,9 @@ namespace MediaAssistant.Printers
         protected override async Task<Result<EmxPrinterError, CPBCommon>> GetMediaInfoIDAsync(uint emxId)
         {
             var idResult = await EmxPrinter.PrinterIF.EP_GetStandardMediaSummaryAsync(_handle);
-            if(idResult.Error != MediaAssistant.Printers.SDK.EP_Error.Success)
+            if(idResult.Error != MediaAssistant.Printers.SDK.EP_Error.NoError)
             {
-                return Result.New(EmxPrinterError.UnExpected, default(CPBCommon));
+                return Result.New(EmxPrinterError.Unknown, default(CPBCommon));
             }
 
             // An id counts as standard only if it appears in the printer's standard summary; every
@@ -207,9 +207,9 @@ namespace MediaAssistant.Printers
         protected override async Task<Result<EmxPrinterError, CPBCommon>> GetMediaInfoIDOnPrinterAsync(uint emxId)
         {
             var idResult = await EmxPrinter.PrinterIF.EP_GetStandardMediaSummaryAsync(_handle);
-            if (idResult.Error != MediaAssistant.Printers.SDK.EP_Error.Success)
+            if (idResult.Error != MediaAssistant.Printers.SDK.EP_Error.NoError)
             {
-                return Result.New(EmxPrinterError.UnExpected, default(CPBCommon));
+                return Result.New(EmxPrinterError.Unknown, default(CPBCommon));
             }
 
             if (idResult.Value.Any(o => o == emxId))
@@ -226,7 +226,7 @@ namespace MediaAssistant.Printers
         protected override async Task<Result<EmxPrinterError, CPBCommon>> GetStandardMediaMechaParamAsync(uint emxId)
         {
             var result = await EmxPrinter.PrinterIF.EP_GetMediaInfoIDAsync<MediaAssistant.Printers.SDK.MechaParamP85>(_handle, emxId, MediaAssistant.Printers.SDK.EP_MediaType.StandardMediaP85);
-            if (result.Error != MediaAssistant.Printers.SDK.EP_Error.Success)
+            if (result.Error != MediaAssistant.Printers.SDK.EP_Error.NoError)
             {
                 return Result.New(EmxPrinter.ToEmxPrinterError(result.Error), default(CPBCommon));
             }
@@ -235,25 +235,25 @@ namespace MediaAssistant.Printers
             var standardMechaParam = result.Value[0];
             SetStandardMediaMechaParamFromEmx(ref standardMechaParam);
 
-            return Result.New(EmxPrinterError.Success, standardMechaParam as CPBCommon);
+            return Result.New(EmxPrinterError.NoError, standardMechaParam as CPBCommon);
         }
 
         protected override async Task<Result<EmxPrinterError, CPBCommon>> GetUserMediaMechaParamAsync(uint emxId)
         {
             var result = await EmxPrinter.PrinterIF.EP_GetMediaInfoIDAsync<MediaAssistant.Printers.SDK.MechaParamP85>(_handle, emxId, MediaAssistant.Printers.SDK.EP_MediaType.UserMediaP85);
-            if (result.Error == MediaAssistant.Printers.SDK.EP_Error.Success)
+            if (result.Error == MediaAssistant.Printers.SDK.EP_Error.NoError)
             {
                 var userMechaParam = result.Value[0];
                 SetVendorNameFromEmx(ref userMechaParam);
-                return Result.New(EmxPrinterError.Success, userMechaParam as CPBCommon);
+                return Result.New(EmxPrinterError.NoError, userMechaParam as CPBCommon);
             }
             else if (result.Error == MediaAssistant.Printers.SDK.EP_Error.NotFound)
             {
                 MediaAssistant.Printers.SDK.MechaParamP85 emxMechaParam;
-                if (MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, emxId, out emxMechaParam) == EMXResult.Success)
+                if (MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, emxId, out emxMechaParam) == EMXResult.OK)
                 {
                     SetVendorNameFromEmx(ref emxMechaParam);
-                    return Result.New(EmxPrinterError.Success, emxMechaParam as CPBCommon);
+                    return Result.New(EmxPrinterError.NoError, emxMechaParam as CPBCommon);
                 }
             }
 
@@ -269,11 +269,11 @@ namespace MediaAssistant.Printers
         protected async Task<Result<EmxPrinterError, CPBCommon>> GetUserMediaMechaParamOnPrinterAsync(uint emxId)
         {
             var result = await EmxPrinter.PrinterIF.EP_GetMediaInfoIDAsync<MediaAssistant.Printers.SDK.MechaParamP85>(_handle, emxId, MediaAssistant.Printers.SDK.EP_MediaType.UserMediaP85);
-            if (result.Error == MediaAssistant.Printers.SDK.EP_Error.Success)
+            if (result.Error == MediaAssistant.Printers.SDK.EP_Error.NoError)
             {
                 var userMechaParam = result.Value[0];
                 SetVendorNameFromEmx(ref userMechaParam);
-                return Result.New(EmxPrinterError.Success, userMechaParam as CPBCommon);
+                return Result.New(EmxPrinterError.NoError, userMechaParam as CPBCommon);
             }
             return Result.New(EmxPrinter.ToEmxPrinterError(result.Error), default(CPBCommon));
         }
@@ -314,11 +314,11 @@ namespace MediaAssistant.Printers
             }
 
             // Success depends only on the first lookup of the EMX info list.
-            if (result != EMXResult.Success)
+            if (result != EMXResult.OK)
             {
-                return Result.New(EmxPrinterError.InvalidData, default(CPBCommon));
+                return Result.New(EmxPrinterError.GetMedia, default(CPBCommon));
             }
-            return Result.New(EmxPrinterError.Success, mechaParam as CPBCommon);
+            return Result.New(EmxPrinterError.NoError, mechaParam as CPBCommon);
         }
         public override async Task<Result<EmxPrinterError, uint?>> EditMediaAsync(
             uint emxId, MechaParamInfoBase mechaParam, IEnumerable<IccProfileInfo> profiles, ProfileTypes? targetProfileType, bool isOnPrinterMedia)
@@ -335,15 +335,15 @@ namespace MediaAssistant.Printers
                 {
                     option = new MediaAssistant.Printers.SDK.OptionInfoP85()
                     {
-                        targetProfileType = targetProfileType.Value,
+                        targetProfileType = (MediaAssistant.Printers.SDK.PROFILE_TYPE)targetProfileType.Value,
                     };
                 }
                 MediaAssistant.Printers.SDK.EMX_INFO_1 createResult;
                 // The profile count is passed separately and must equal the array length.
                 var ret = MediaAssistant.Printers.SDK.EmxSdk.CreateEMXFile(Series, emxId, MediaAssistant.Printers.SDK.EMX_CREATE_TYPE.P85, (MediaAssistant.Printers.SDK.MechaParamP85)emxMechaParam, profileInfoArray, profileInfoArray.Length, option, out createResult);
-                if (ret != MediaAssistant.Printers.SDK.EMXResult.Success)
+                if (ret != MediaAssistant.Printers.SDK.EMXResult.OK)
                 {
-                    return Result.New(EmxPrinterError.UnExpected, default(uint?));
+                    return Result.New(EmxPrinterError.Unknown, default(uint?));
                 }
                 // The new file is read back by the id the SDK assigned, so the recommended profile
                 // is applied before any override.
@@ -366,7 +366,7 @@ namespace MediaAssistant.Printers
                         }
                     }
                 }
-                if (emxIdResult.Error != EmxPrinterError.Success)
+                if (emxIdResult.Error != EmxPrinterError.NoError)
                 {
                     return Result.New(emxIdResult.Error, default(uint?));
                 }
@@ -375,7 +375,7 @@ namespace MediaAssistant.Printers
             else
             {
                 var emxIdResult = GetEmxMechaParam(emxId);
-                if (emxIdResult.Error != EmxPrinterError.Success)
+                if (emxIdResult.Error != EmxPrinterError.NoError)
                 {
                     return Result.New(emxIdResult.Error, default(uint?));
                 }
@@ -394,18 +394,18 @@ namespace MediaAssistant.Printers
 
             MediaAssistant.Printers.SDK.EMX_PROFILE_INFO_1[] profileInfoList;
             // Profile info is read for emxId, not for the id assigned on creation.
-            if (MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, emxId, out profileInfoList) != EMXResult.Success)
+            if (MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, emxId, out profileInfoList) != EMXResult.OK)
             {
                 // Failures after this point still return the media id so the caller can report
                 // which media failed.
-                return Result.New(EmxPrinterError.CreateEmxFailed, (uint?)mechaParamP85.MediaID);
+                return Result.New(EmxPrinterError.CreateMedia, (uint?)mechaParamP85.MediaID);
             }
 
             MediaAssistant.Printers.SDK.EMX_INFO_1 editResult;
             var ret2 = MediaAssistant.Printers.SDK.EmxSdk.EditEMXFile(Series, emxId, mechaParamP85, profileInfoList, out editResult);
-            if (ret2 != MediaAssistant.Printers.SDK.EMXResult.Success)
+            if (ret2 != MediaAssistant.Printers.SDK.EMXResult.OK)
             {
-                return Result.New(EmxPrinterError.CreateEmxFailed, (uint?)mechaParamP85.MediaID);
+                return Result.New(EmxPrinterError.CreateMedia, (uint?)mechaParamP85.MediaID);
             }
 
             // The printer is written only when the media already exists there as user media;
@@ -413,14 +413,14 @@ namespace MediaAssistant.Printers
             if (isOnPrinterMedia)
             {
                 var getResult = await EmxPrinter.PrinterIF.EP_GetMediaInfoIDAsync<MediaAssistant.Printers.SDK.MechaParamP85>(_handle, emxId, MediaAssistant.Printers.SDK.EP_MediaType.UserMediaP85);
-                if (getResult.Error == MediaAssistant.Printers.SDK.EP_Error.Success)
+                if (getResult.Error == MediaAssistant.Printers.SDK.EP_Error.NoError)
                 {
 
                     var error = await EmxPrinter.PrinterIF.EP_EditMediaInfoIDAsync(_handle, emxId, mechaParamP85);
                     return Result.New(EmxPrinter.ToEmxPrinterError(error), (uint?)mechaParamP85.MediaID);
                 }
             }
-            return Result.New(EmxPrinterError.Success, (uint?)mechaParamP85.MediaID);
+            return Result.New(EmxPrinterError.NoError, (uint?)mechaParamP85.MediaID);
         }
 
 
@@ -430,7 +430,7 @@ namespace MediaAssistant.Printers
         public MediaAssistant.Printers.SDK.PROFILE_TYPE GetTargetProfileType(uint mediaID)
         {
             MediaAssistant.Printers.SDK.OptionInfoP85 option;
-            if (MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, mediaID, out option) != EMXResult.Success)
+            if (MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, mediaID, out option) != EMXResult.OK)
             {
                 return MediaAssistant.Printers.SDK.PROFILE_TYPE.RGB;
             }

@@ -221,7 +221,7 @@ namespace MediaAssistant.Printers
 
 
       CPBCommon cpb;
-      if (EmxSdk.GetCPBCommon(filepath,out cpb) != EMXResult.Suceeced ) return EmxPrinterError.InvalidEmxFile;
+      if (EmxSdk.GetCPBCommon(filepath,out cpb) != EMXResult.OK ) return EmxPrinterError.GetCPBCommon;
       // Only user media (EMY) that came from another known printer is checked, and the check is
       // skipped when forcing. The serial is verified against devices that can be reached, because
       // the source printer has to be accessible for the import.
@@ -237,7 +237,7 @@ namespace MediaAssistant.Printers
         {
           LoggerService.GetLogger().Info(string.Format("Serial number is not match: {0}", cpb.SerialNumber));
           MessageBox.Show(Resources.Str_Message_Common_ErrorImportSrcPrinterOfflineForWin.Replace("{{SerialNumber}}",cpb.SerialNumber),Resources.Str_Common_App_Name);
-          return EmxPrinterError.ErrorAccessingSrcPrinter;
+          return EmxPrinterError.ImportSrcPrinterOffline;
         }
       }
 
@@ -247,18 +247,18 @@ namespace MediaAssistant.Printers
       EMXResult result = EmxSdk.SetEMYv2File(filepath, out emxInfo, isForceImport);
       switch (result)
       {
-        case EMXResult.Suceeced:
+        case EMXResult.OK:
         case EMXResult.AlreadyRegistered:
         case EMXResult.EMYv2AlreadyRegistered:
           break;
         case EMXResult.InvalidFormat:
-          return EmxPrinterError.EmxFormat;
+          return EmxPrinterError.SetMedia;
         default:
-          return EmxPrinterError.InvalidArgument;
+          return EmxPrinterError.Unknown;
       }
       if (EmxSdk.GetEMXType(Series, emxInfo.id) == EMX_TYPE.EPML_Kadenz)
       {
-        return EmxPrinterError.NotSupportedData;
+        return EmxPrinterError.NotSupportedEpml;
       }
       if (ActionMode != ActionMode.DriverOnly && ! forceUpdate)
       {
@@ -293,7 +293,7 @@ namespace MediaAssistant.Printers
       string filepath = ms.Name;
 
       CPBCommon cpb;
-      if (EmxSdk.GetCPBCommon(filepath,out cpb) != EMXResult.Suceeced ) return EmxPrinterError.InvalidEmxFile;
+      if (EmxSdk.GetCPBCommon(filepath,out cpb) != EMXResult.OK ) return EmxPrinterError.GetCPBCommon;
       if (printers != null
         && !isForceImport
         && EmxSdk.GetEMXType(cpb.Model, cpb.MediaID) == EMX_TYPE.EMY
@@ -306,30 +306,30 @@ namespace MediaAssistant.Printers
         {
           LoggerService.GetLogger().Info(string.Format("Serial number is not match: {0}", cpb.SerialNumber));
           MessageBox.Show(Resources.Str_Message_Common_ErrorImportSrcPrinterOfflineForWin.Replace("{{SerialNumber}}", cpb.SerialNumber), Resources.Str_Common_App_Name);
-          return EmxPrinterError.ErrorAccessingSrcPrinter;
+          return EmxPrinterError.ImportSrcPrinterOffline;
         }
       }
       // The Kadenz type is checked before the file is stored here, whereas RegisterEmxMediaAsync
       // checks it only after storing.
       if( EmxSdk.GetEMXType(Series,GetEmxID(filepath)) == EMX_TYPE.EPML_Kadenz )
       {
-        return EmxPrinterError.NotSupportedData;
+        return EmxPrinterError.NotSupportedEpml;
       }
 
       EMX_INFO_1 emxInfo;
       EMXResult result = EmxSdk.SetEMYv2File(filepath, out emxInfo,isOverwrite);
       switch (result)
       {
-        case EMXResult.Suceeced:
+        case EMXResult.OK:
           break;
         case EMXResult.EMYv2AlreadyRegistered:
-          return EmxPrinterError.EMYv2AlreadyRegistered;
+          return EmxPrinterError.AlreadyRegistered;
         case EMXResult.AlreadyRegistered:
           return EmxPrinterError.AlreadyRegistered;
         case EMXResult.InvalidFormat:
-          return EmxPrinterError.EmxFormat;
+          return EmxPrinterError.SetMedia;
         default:
-          return EmxPrinterError.InvalidArgument;
+          return EmxPrinterError.Unknown;
       }
 
       if (ActionMode != ActionMode.DriverOnly && !forceUpdate)
@@ -356,9 +356,9 @@ namespace MediaAssistant.Printers
       string filepath = ms.Name;
 
       CPBCommon cpb;
-      if(EmxSdk.GetCPBCommon(filepath,out cpb) != EMXResult.Suceeced)
+      if(EmxSdk.GetCPBCommon(filepath,out cpb) != EMXResult.OK)
       {
-        return EmxPrinterError.InvalidEmxFile ;
+        return EmxPrinterError.GetCPBCommon ;
       }
       // Registers media that is already in local storage. The file is used only to read its media
       // ID, and that ID must already be known for this series.
@@ -369,13 +369,13 @@ namespace MediaAssistant.Printers
       }
       if(EmxSdk.GetEMXType(Series,emxInfo.ID) == EMX_TYPE.EPML_Kadenz )
       {
-        return EmxPrinterError.NotSupportedData;
+        return EmxPrinterError.NotSupportedEpml;
       }
 
       // Media stored for a different EMX series is refused, even when the ID resolves.
       if( EmxSeries != emxInfo.Series )
       {
-        return EmxPrinterError.NotMyEmxSeries;
+        return EmxPrinterError.NotSupportedMedia;
       }
       if (ActionMode != ActionMode.DriverOnly && ! forceUpdate)
       {
@@ -429,7 +429,7 @@ namespace MediaAssistant.Printers
       if (r_mecha.Error != EmxPrinterError.NoError) return Result.New<EmxPrinterError>(r_mecha.Error);
 
       EMX_PROFILE_INFO_1[] profiles;
-      if (EmxSdk.GetEMXInfo(Series, emxId, out profiles) != EMXResult.Suceeced) return Result.New<EmxPrinterError>(EmxPrinterError.NotFound);
+      if (EmxSdk.GetEMXInfo(Series, emxId, out profiles) != EMXResult.OK) return Result.New<EmxPrinterError>(EmxPrinterError.NotFound);
 
       MechaParamInfoBase param = r_mecha.Value; 
       // The clone keeps the source profiles but gets a suffixed name within the byte limit.
@@ -437,9 +437,9 @@ namespace MediaAssistant.Printers
       param.MediaName = AppendSuffixToMediaName(param.MediaName);
 
       EMX_INFO_1 emxInfo;
-      if (EmxSdk.CreateEMXFile(Series, emxId, param.ToPrinterValue(),profiles,out emxInfo) != EMXResult.Suceeced )
+      if (EmxSdk.CreateEMXFile(Series, emxId, param.ToPrinterValue(),profiles,out emxInfo) != EMXResult.OK )
       {
-        return Result.New<EmxPrinterError>(EmxPrinterError.EmxFormat);
+        return Result.New<EmxPrinterError>(EmxPrinterError.CreateMedia);
       }
 
       // Reads the new media back to confirm it can be resolved. The value read is not used
@@ -474,10 +474,10 @@ namespace MediaAssistant.Printers
           return MediaType.Standard;
         case EMX_TYPE.EMY:
         case EMX_TYPE.EMYv2:
-          return MediaType.User;
+          return MediaType.Cloned;
       }
       // Every type not listed here, including the vendor and sales types, is treated as System.
-      return MediaType.System;
+      return MediaType.Other;
     }
     /// <summary>
     /// リストに表示されている用紙がメーカー純正用紙かsystemバンクの用紙で表示され、userバンクに登録されているのはメーカー純正用紙が Editした場合のみ
@@ -488,7 +488,7 @@ namespace MediaAssistant.Printers
 
       // A genuine medium found in the user bank is one that has been edited, so it is shown as
       // System and not as Standard.
-      if (result == MediaType.Standard && isUserBank) result = MediaType.System;
+      if (result == MediaType.Standard && isUserBank) result = MediaType.Other;
 
       return result;
     }
@@ -542,7 +542,7 @@ namespace MediaAssistant.Printers
       {
         return null;
       }
-      else if (result != EMXResult.Suceeced)
+      else if (result != EMXResult.OK)
       {
         throw new InvalidOperationException();
       }
@@ -550,12 +550,12 @@ namespace MediaAssistant.Printers
     }
     public EmxInfo GetEmxInfo(uint emxId)
     {
-      var result = EmxSdk.GetEMXInfo(Series, emxId, out var emxInfo);
+      var result = EmxSdk.GetEMXInfo(Series, emxId, out EMX_INFO_1[] emxInfo);
       if (result == EMXResult.NoData)
       {
         return null;
       }
-      else if (result != EMXResult.Suceeced)
+      else if (result != EMXResult.OK)
       {
         throw new InvalidOperationException();
       }
@@ -568,7 +568,7 @@ namespace MediaAssistant.Printers
     }
     public IEnumerable<IccProfileInfo> GetProfileInfo(uint emxId)
     {
-      if (EmxSdk.GetEMXInfo(Series, emxId, out var profiles) != EMXResult.Suceeced)
+      if (EmxSdk.GetEMXInfo(Series, emxId, out EMX_PROFILE_INFO_1[] profiles) != EMXResult.OK)
       {
         throw new InvalidOperationException();
       }
@@ -584,11 +584,11 @@ namespace MediaAssistant.Printers
     {
       var standardMediaListResult = await GetStandardMediaMechaParamListAsync();
       var userMediaListResult = await GetUserMediaMechaParamListAsync();
-      // A failure of either bank list is reported as Offline, whatever the actual error was.
+      // A failure of either bank list is reported as PrinterConnection, whatever the actual error was.
       if (standardMediaListResult.Error != EmxPrinterError.NoError ||
         userMediaListResult.Error != EmxPrinterError.NoError)
       {
-        return Result.New<EmxPrinterError, IEnumerable<MediaRecord>>(EmxPrinterError.Offline, null);
+        return Result.New<EmxPrinterError, IEnumerable<MediaRecord>>(EmxPrinterError.PrinterConnection, null);
       }
       IEnumerable<EmxInfo> emxInfoList = GetAllEmxInfo();
       var result = new List<MediaRecord>();
@@ -665,7 +665,7 @@ namespace MediaAssistant.Printers
       if (standardMediaListResult.Error != EmxPrinterError.NoError ||
         userMediaListResult.Error != EmxPrinterError.NoError)
       {
-        return Result.New<EmxPrinterError, IEnumerable<MediaRecord>>(EmxPrinterError.Offline, null);
+        return Result.New<EmxPrinterError, IEnumerable<MediaRecord>>(EmxPrinterError.PrinterConnection, null);
       }
       IEnumerable<EmxInfo> emxInfoList = GetAllEmxInfo();
       var result = new List<MediaRecord>();
@@ -736,15 +736,15 @@ namespace MediaAssistant.Printers
       {
         result = await PrinterIF.EP_GetUserMediaSummaryAsync(_handle);
       }
-      // Offline and NoData both give null, so callers treat them as an empty list. Any other error
+      // PrinterConnection and NotFound both give null, so callers treat them as an empty list. Any other error
       // throws.
       var convResult = ToEmxPrinterError(result.Error);
       switch (convResult)
       {
         case EmxPrinterError.NoError:
           break;
-        case EmxPrinterError.Offline:
-        case EmxPrinterError.NoData:
+        case EmxPrinterError.PrinterConnection:
+        case EmxPrinterError.NotFound:
           return null;
         default:
           throw new InvalidOperationException();
@@ -792,9 +792,9 @@ namespace MediaAssistant.Printers
     }
     public string GetEmxSeries(string filePath)
     {
-      if (EmxSdk.GetCPBCommon(filePath,out CPBCommon cpb) != EMXResult.Suceeced ) return null;
+      if (EmxSdk.GetCPBCommon(filePath,out CPBCommon cpb) != EMXResult.OK ) return null;
 
-      if (EmxSdk.GetEMXSeriesName(cpb.Model, out string series) != EMXResult.Suceeced ) return null;
+      if (EmxSdk.GetEMXSeriesName(cpb.Model, out string series) != EMXResult.OK ) return null;
 
       return series;
     }
@@ -812,11 +812,11 @@ namespace MediaAssistant.Printers
       var resultMechaParam = await GetMechaParamInfoWithoutCacheAsync(emxId);
       if (resultMechaParam.Error != EmxPrinterError.NoError)
       {
-        throw new EmxPrinterException(EmxPrinterError.NoData);
+        throw new EmxPrinterException(EmxPrinterError.GetMedia);
       }
 
       EMX_PROFILE_INFO_1[] profiles;
-      if (EmxSdk.GetEMXInfo(Series, emxId, out profiles) != EMXResult.Suceeced)
+      if (EmxSdk.GetEMXInfo(Series, emxId, out profiles) != EMXResult.OK)
       {
         throw new EmxPrinterException(EmxPrinterError.NotFound);
       }
@@ -824,16 +824,16 @@ namespace MediaAssistant.Printers
       EMX_INFO_1 emxInfo;
       // User media are rewritten from current device parameters before export, so the file
       // reflects any edits. Other types are exported from their stored info.
-      if (GetMediaType(emxId) == MediaType.User)
+      if (GetMediaType(emxId) == MediaType.Cloned)
       {
-        if (EmxSdk.EditEMXFile(Series, emxId, resultMechaParam.Value.ToPrinterValue(), profiles, out emxInfo) != EMXResult.Suceeced)
+        if (EmxSdk.EditEMXFile(Series, emxId, resultMechaParam.Value.ToPrinterValue(), profiles, out emxInfo) != EMXResult.OK)
         {
-          throw new EmxPrinterException(EmxPrinterError.Internal);
+          throw new EmxPrinterException(EmxPrinterError.Unknown);
         }
       }
       else
       {
-        if (EmxSdk.GetEMXInfo(Series, emxId, out var array) != EMXResult.Suceeced)
+        if (EmxSdk.GetEMXInfo(Series, emxId, out EMX_INFO_1[] array) != EMXResult.OK)
         {
           throw new EmxPrinterException(EmxPrinterError.NotFound);
         }
@@ -841,14 +841,14 @@ namespace MediaAssistant.Printers
       }
 
       var result = EmxSdk.ExportEMXFile(Series, emxId, resultMechaParam.Value.ToPrinterValue(), profiles, vendor, outPath);
-      if (result != EMXResult.Suceeced)
+      if (result != EMXResult.OK)
       {
         // A missing EMX ID during export means the media depends on an ID that cannot be found.
         if (result == EMXResult.NotFoundEMXID)
         {
-          throw new EmxPrinterException(EmxPrinterError.CouldNotFoundDependencyId);
+          throw new EmxPrinterException(EmxPrinterError.NotFoundEMXID);
         }
-        throw new EmxPrinterException(EmxPrinterError.Internal);
+        throw new EmxPrinterException(EmxPrinterError.Unknown);
       }
       return ToEmxPrinterError(EP_Error.NoError);
     }
@@ -974,7 +974,7 @@ namespace MediaAssistant.Printers
 
 
     /// <summary>
-    /// Every busy, not-connected or communication error becomes Offline. Codes not listed here
+    /// Every busy, not-connected or communication error becomes PrinterConnection. Codes not listed here
     /// become Unknown.
     /// </summary>
     protected static EmxPrinterError ToEmxPrinterError(EP_Error self)
@@ -983,19 +983,17 @@ namespace MediaAssistant.Printers
       {
         case EP_Error.NoError:
           return EmxPrinterError.NoError;
-        case EP_Error.InvalidDataFormat1:
-        case EP_Error.InvalidDataFormat2:
-          return EmxPrinterError.InvalidFormat;
-        case EP_Error.InvalidDataSize:
-          return EmxPrinterError.InvalidDataSize;
-        case EP_Error.MediaMax:
-          return EmxPrinterError.FullInPlace;
-        case EP_Error.PrinterNotConnected:
+        case EP_Error.Parameter:
+          return EmxPrinterError.SetMedia;
+        case EP_Error.BufferSize:
+          return EmxPrinterError.SetMedia;
+        case EP_Error.InsufficientFreeSpaceOnPrinter:
+          return EmxPrinterError.InsufficientBank;
+        case EP_Error.PrinterOffline:
         case EP_Error.PrinterBusy:
-        case EP_Error.PrinterPrintingError:
-        case EP_Error.PrinterNotReadyToReceived:
-        case EP_Error.PrinterCommunicationError:
-          return EmxPrinterError.Offline;
+        case EP_Error.PrinterModeInvalid:
+        case EP_Error.PrinterReply:
+          return EmxPrinterError.PrinterConnection;
         default:
           return EmxPrinterError.Unknown;
       }

@@ -99,7 +99,7 @@ namespace MediaAssistant.Printers
 		protected void SetStandardMediaMechaParamFromEmx(ref MechaParamP110 standardMechaParam)
 		{
 			// When the EMX lookup fails, the printer's record is kept unchanged.
-			if (EmxSdk.GetEMXInfo(Series, standardMechaParam.MediaID, out MechaParamP110 fromEmx) == EMXResult.SUCCESS)
+			if (EmxSdk.GetEMXInfo(Series, standardMechaParam.MediaID, out MechaParamP110 fromEmx) == EMXResult.OK)
 			{
 				// Only the name read from the printer survives: it is copied into the EMX record,
 				// which then replaces the printer's record, so every other field comes from the
@@ -111,7 +111,7 @@ namespace MediaAssistant.Printers
 
 		protected void SetVendorNameFromEmx(ref MechaParamP110 userMechaParam)
 		{
-			if (EmxSdk.GetEMXInfo(Series, userMechaParam.MediaID, out MechaParamP110 fromEmx) == EMXResult.SUCCESS)
+			if (EmxSdk.GetEMXInfo(Series, userMechaParam.MediaID, out MechaParamP110 fromEmx) == EMXResult.OK)
 			{
 				// Only the vendor is taken from the EMX data; every other field of the user media
 				// stays as the printer reported it.
@@ -125,7 +125,7 @@ namespace MediaAssistant.Printers
 			// single entry.
 			var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP110>(_handle, uint.MaxValue, EP_MediaType.StandardMediaP110);
 
-			if (result.Error == EP_Error.NoErro)
+			if (result.Error == EP_Error.NoError)
 			{
 
 				// The records are enriched only on a successful read; on error the array is
@@ -147,7 +147,7 @@ namespace MediaAssistant.Printers
 		{
 			var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP110>(_handle, UInt32.MaxValue, EP_MediaType.UserMediaP110);
 
-			if (result.Error == EP_Error.NoErro)
+			if (result.Error == EP_Error.NoError)
 			{
 
 				for (int i = 0; i < result.Value.Length; i++)
@@ -167,9 +167,9 @@ namespace MediaAssistant.Printers
 		{
 			var result = await PrinterIF.EP_GetStandardMediaSummaryAsync(_handle);
 
-			if (result.Error != EP_Error.NoErro)
+			if (result.Error != EP_Error.NoError)
 			{
-				return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.UnknownError, null);
+				return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.Unknown, null);
 			}
 
 			Result<EmxPrinterError, CPBCommon> mechaParamResult = null;
@@ -192,9 +192,9 @@ namespace MediaAssistant.Printers
 		{
 			var result = await PrinterIF.EP_GetStandardMediaSummaryAsync(_handle);
 
-			if (result.Error != EP_Error.NoErro)
+			if (result.Error != EP_Error.NoError)
 			{
-				return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.UnknownError, null);
+				return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.Unknown, null);
 			}
 
 			Result<EmxPrinterError, CPBCommon> mechaParamResult = null;
@@ -215,7 +215,7 @@ namespace MediaAssistant.Printers
 		{
 			var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP110>(_handle, emxId, EP_MediaType.StandardMediaP110);
 
-			if (result.Error != EP_Error.NoErro)
+			if (result.Error != EP_Error.NoError)
 			{
 				return Result.New<EmxPrinterError, CPBCommon>(ToEmxPrinterError(result.Error), null);
 			}
@@ -230,7 +230,7 @@ namespace MediaAssistant.Printers
 		{
 			var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP110>(_handle, emxId, EP_MediaType.UserMediaP110);
 
-			if (result.Error == EP_Error.NoErro)
+			if (result.Error == EP_Error.NoError)
 			{
 				var userMechaParam = result.Value[0];
 				SetVendorNameFromEmx(ref userMechaParam);
@@ -241,7 +241,7 @@ namespace MediaAssistant.Printers
 			// Only a NotFound from the printer falls back to the stored EMX definition, so media
 			// that has not been installed still resolves; other printer errors are passed through.
 			if (result.Error == EP_Error.NotFound &&
-				EmxSdk.GetEMXInfo(Series, emxId, out MechaParamP110 emxMechaParam) == EMXResult.SUCCESS)
+				EmxSdk.GetEMXInfo(Series, emxId, out MechaParamP110 emxMechaParam) == EMXResult.OK)
 			{
 				SetVendorNameFromEmx(ref emxMechaParam);
 				return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.NoError, emxMechaParam);
@@ -261,7 +261,7 @@ namespace MediaAssistant.Printers
 		{
 			var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP110>(_handle, emxId, EP_MediaType.UserMediaP110);
 
-			if (result.Error == EP_Error.NoErro)
+			if (result.Error == EP_Error.NoError)
 			{
 				var userMechaParam = result.Value[0];
 				SetVendorNameFromEmx(ref userMechaParam);
@@ -279,9 +279,9 @@ namespace MediaAssistant.Printers
 			// lookup, which fills value, is ignored.
 			var emxResult = EmxSdk.GetEMXInfo(Series, emxId, out EMX_INFO_1[] emxValue);
 			EmxSdk.GetEMXInfo(Series, emxId, out MechaParamP110 value);
-			if (emxResult != EMXResult.SUCCESS)
+			if (emxResult != EMXResult.OK)
 			{
-				return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.EmxFileReadFailed, null);
+				return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.GetMedia, null);
 			}
 
 			return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.NoError, value);
@@ -299,9 +299,9 @@ namespace MediaAssistant.Printers
 				var mechaParamSDK = mechaParam.ToPrinterValue();
 				var createResult = EmxSdk.CreateEMXFile(Series, emxId, mechaParamSDK, profilesSDK, out EMX_INFO_1 createEmxInfo);
 
-				if (createResult != EMXResult.SUCCESS)
+				if (createResult != EMXResult.OK)
 				{
-					return Result.New<EmxPrinterError>(EmxPrinterError.EmxFileCreationFailed);
+					return Result.New<EmxPrinterError>(EmxPrinterError.CreateMedia);
 				}
 
 				var emxResult = GetEmxMechaParam(createEmxInfo.id);
@@ -321,24 +321,24 @@ namespace MediaAssistant.Printers
 			// The existing profiles are read back from the file and passed unchanged to
 			// EditEMXFile, so the edit keeps them.
 			var emxGet = EmxSdk.GetEMXInfo(Series, emxId, out EMX_PROFILE_INFO_1[] emxProfiles);
-			if (emxGet != EMXResult.SUCCESS)
+			if (emxGet != EMXResult.OK)
 			{
 				// On failure the media ID is still returned with the error, so callers can tell
 				// which media was affected.
-				return Result.New<EmxPrinterError, uint?>(EmxPrinterError.EmxFileEditFailed, printerValue.MediaID);
+				return Result.New<EmxPrinterError, uint?>(EmxPrinterError.EditMedia, printerValue.MediaID);
 			}
 
 			var editResult = EmxSdk.EditEMXFile(Series, emxId, printerValue, emxProfiles, out EMX_INFO_1 editEmxInfo);
 
-			if (editResult != EMXResult.SUCCESS)
+			if (editResult != EMXResult.OK)
 			{
-				return Result.New<EmxPrinterError, uint?>(EmxPrinterError.EmxFileEditFailed, printerValue.MediaID);
+				return Result.New<EmxPrinterError, uint?>(EmxPrinterError.EditMedia, printerValue.MediaID);
 			}
 
 			// The printer is updated only when the caller marks the media as on the printer and
 			// the printer still reports it as user media. Otherwise only the EMX file is changed
 			// and the result is success.
-			if (isOnPrinterMedia && (await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP110>(_handle, emxId, EP_MediaType.UserMediaP110)).Error == EP_Error.NoErro)
+			if (isOnPrinterMedia && (await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP110>(_handle, emxId, EP_MediaType.UserMediaP110)).Error == EP_Error.NoError)
 			{
 				var result = await PrinterIF.EP_EditMediaInfoIDAsync(_handle, emxId, printerValue);
 				return Result.New<EmxPrinterError, uint?>(ToEmxPrinterError(result), printerValue.MediaID);

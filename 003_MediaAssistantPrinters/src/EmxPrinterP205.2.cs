@@ -33,7 +33,7 @@ namespace MediaAssistant.Printers
     public async Task<bool> HasPSUnitAsync()
     {
       var optResult = await PrinterIF.EP_GetStatusOptionAsync(_handle);
-      if (optResult.Error != EP_Error.Success)
+      if (optResult.Error != EP_Error.NoError)
       {
         return false;
       }
@@ -64,7 +64,7 @@ namespace MediaAssistant.Printers
     protected void SetStandardMediaMechaParamFromEmx(ref MechaParamP205 standardMechaParam)
     {
       MechaParamP205 emxMechaParam;
-      if (EmxSdk.GetEMXInfo(Series, standardMechaParam.MediaID, out emxMechaParam) == EMXResult.Success)
+      if (EmxSdk.GetEMXInfo(Series, standardMechaParam.MediaID, out emxMechaParam) == EMXResult.OK)
       {
         standardMechaParam.MediaName.CopyTo(emxMechaParam.MediaName, 0);
         standardMechaParam = emxMechaParam;
@@ -78,7 +78,7 @@ namespace MediaAssistant.Printers
     protected void SetVendorNameFromEmx(ref MechaParamP205 userMechaParam)
     {
       MechaParamP205 emxMechaParam;
-      if (EmxSdk.GetEMXInfo(Series, userMechaParam.MediaID, out emxMechaParam) == EMXResult.Success)
+      if (EmxSdk.GetEMXInfo(Series, userMechaParam.MediaID, out emxMechaParam) == EMXResult.OK)
       {
         userMechaParam.Vendor = emxMechaParam.Vendor;
       }
@@ -89,7 +89,7 @@ namespace MediaAssistant.Printers
       // uint.MaxValue is passed as the id to ask for the whole standard media list rather than a
       // single entry.
       var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP205>(_handle, uint.MaxValue, EP_MediaType.StandardMediaP205);
-      if (result.Error == EP_Error.Success)
+      if (result.Error == EP_Error.NoError)
       {
         // Elements are passed by ref so the merge writes into the array that is returned.
         for (int i = 0; i < result.Value.Length; ++i)
@@ -104,7 +104,7 @@ namespace MediaAssistant.Printers
     protected override  async Task<Result<EmxPrinterError, CPBCommon[]>> GetUserMediaMechaParamListAsync()
     {
       var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP205>(_handle, uint.MaxValue, EP_MediaType.UserMediaP205);
-      if (result.Error == EP_Error.Success)
+      if (result.Error == EP_Error.NoError)
       {
         for (int i = 0; i < result.Value.Length; ++i)
         {
@@ -117,10 +117,10 @@ namespace MediaAssistant.Printers
     protected override async Task<Result<EmxPrinterError, CPBCommon>> GetMediaInfoIDAsync(uint emxId)
     {
       var getResult = await PrinterIF.EP_GetStandardMediaSummaryAsync(_handle);
-      if (getResult.Error != EP_Error.Success)
+      if (getResult.Error != EP_Error.NoError)
       {
-        // Any summary error is reported as PrinterNotFound.
-        return Result.New(EmxPrinterError.PrinterNotFound, null as CPBCommon); // PrinterNotFoundに丸める
+        // Any summary error is reported as PrinterAccess.
+        return Result.New(EmxPrinterError.PrinterAccess, null as CPBCommon); // PrinterAccessに丸める
       }
       // An id in the printer's standard summary is treated as standard media; every other id goes
       // down the user media path.
@@ -135,9 +135,9 @@ namespace MediaAssistant.Printers
     protected override async Task<Result<EmxPrinterError, CPBCommon>> GetMediaInfoIDOnPrinterAsync(uint emxId)
     {
       var getResult = await PrinterIF.EP_GetStandardMediaSummaryAsync(_handle);
-      if (getResult.Error != EP_Error.Success)
+      if (getResult.Error != EP_Error.NoError)
       {
-        return Result.New(EmxPrinterError.PrinterNotFound, null as CPBCommon); // PrinterNotFoundに丸める
+        return Result.New(EmxPrinterError.PrinterAccess, null as CPBCommon); // PrinterAccessに丸める
       }
       //Standardはemxから。
       //Userはプリンタから
@@ -148,7 +148,7 @@ namespace MediaAssistant.Printers
     protected override async Task<Result<EmxPrinterError, CPBCommon>> GetStandardMediaMechaParamAsync(uint emxId)
     {
       var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP205>(_handle,emxId, EP_MediaType.StandardMediaP205);
-      if (result.Error != EP_Error.Success)
+      if (result.Error != EP_Error.NoError)
       {
         return Result.New(ToEmxPrinterError(result.Error), null as CPBCommon);
       }
@@ -160,7 +160,7 @@ namespace MediaAssistant.Printers
     protected override async Task<Result<EmxPrinterError, CPBCommon>> GetUserMediaMechaParamAsync(uint emxId)
     {
       var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP205>(_handle, emxId, EP_MediaType.UserMediaP205);
-      if (result.Error == EP_Error.Success)
+      if (result.Error == EP_Error.NoError)
       {
         var mechaParam = result.Value.First();
         SetVendorNameFromEmx(ref mechaParam);
@@ -171,7 +171,7 @@ namespace MediaAssistant.Printers
       if (result.Error == EP_Error.NotFound)
       {
         MechaParamP205 emxMechaParam;
-        if (EmxSdk.GetEMXInfo(Series, emxId, out emxMechaParam) == EMXResult.Success)
+        if (EmxSdk.GetEMXInfo(Series, emxId, out emxMechaParam) == EMXResult.OK)
         {
           SetVendorNameFromEmx(ref emxMechaParam);
           return Result.New(EmxPrinterError.NoError, emxMechaParam as CPBCommon);
@@ -183,7 +183,7 @@ namespace MediaAssistant.Printers
     protected async Task<Result<EmxPrinterError, CPBCommon>> GetUserMediaMechaParamOnPrinterAsync(uint emxId)
     {
       var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP205>(_handle, emxId, EP_MediaType.UserMediaP205);
-      if (result.Error == EP_Error.Success)
+      if (result.Error == EP_Error.NoError)
       {
         var mechaParam = result.Value.First();
         SetVendorNameFromEmx(ref mechaParam);
@@ -227,8 +227,8 @@ namespace MediaAssistant.Printers
       }
 
       // Success depends only on the first lookup; the profile and detail lookups are not checked.
-      if (res != EMXResult.Success)
-        return Result.New(EmxPrinterError.OldEmxNotFound, null as CPBCommon);
+      if (res != EMXResult.OK)
+        return Result.New(EmxPrinterError.NotFound, null as CPBCommon);
       return Result.New(EmxPrinterError.NoError, emxInfoDetailItem as CPBCommon);
     }
 
@@ -256,9 +256,9 @@ namespace MediaAssistant.Printers
         EMX_INFO_1 newEmxInfo;
         var createEmxFileResult = EmxSdk.CreateEMXFile(Series, emxId, EMX_CREATE_TYPE.P205, (MechaParamP205)printerMechaParam, printerProfileArray, printerProfileArray.Length, printerOptionInfo, out newEmxInfo);
 
-        if (createEmxFileResult != EMXResult.Success)
+        if (createEmxFileResult != EMXResult.OK)
         {
-          return Result.New(EmxPrinterError.FailedEmxEdit);
+          return Result.New(EmxPrinterError.EditMedia);
         }
 
         //Emx保存した媒体情報を再度使う場合がある、プリンタ媒体舷側保存登録用、それか測定などでプリンタ媒体編集。
@@ -317,17 +317,17 @@ namespace MediaAssistant.Printers
         printerMechaParam = mechaParam.ToPrinterValue();
       }
 
-      EMX_INFO_1[] emxInfo;
-      if(EmxSdk.GetEMXInfo(Series, emxId, out emxInfo) != EMXResult.Success)
+      EMX_PROFILE_INFO_1[] emxInfo;
+      if(EmxSdk.GetEMXInfo(Series, emxId, out emxInfo) != EMXResult.OK)
       {
         // Both edit failures report the media id of the parameters that were about to be written.
-        return Result.New(EmxPrinterError.OldMediaEditingFailed, printerMechaParam.MediaID);
+        return Result.New(EmxPrinterError.EditMedia, (uint?)printerMechaParam.MediaID);
       }
 
       EMX_INFO_1 emxResult;
-      if (EmxSdk.EditEMXFile(Series, emxId, printerMechaParam, emxInfo, out emxResult) != EMXResult.Success)
+      if (EmxSdk.EditEMXFile(Series, emxId, printerMechaParam, emxInfo, out emxResult) != EMXResult.OK)
       {
-        return Result.New(EmxPrinterError.OldMediaEditingFailed, printerMechaParam.MediaID);
+        return Result.New(EmxPrinterError.EditMedia, (uint?)printerMechaParam.MediaID);
       }
 
       //プリンタへ通知
@@ -336,14 +336,14 @@ namespace MediaAssistant.Printers
         // The printer is only notified when the id already exists there as user media; otherwise
         // NoError is returned without touching the printer.
         var standardMediaResult = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP205>(_handle, emxId, EP_MediaType.UserMediaP205);
-        if (standardMediaResult.Error == EP_Error.Success)
+        if (standardMediaResult.Error == EP_Error.NoError)
         {
           var result = await PrinterIF.EP_EditMediaInfoIDAsync(_handle, emxId, printerMechaParam);
-          return Result.New(ToEmxPrinterError(result), printerMechaParam.MediaID);
+          return Result.New(ToEmxPrinterError(result), (uint?)printerMechaParam.MediaID);
         }
       }
 
-      return Result.New(EmxPrinterError.NoError, printerMechaParam.MediaID);
+      return Result.New(EmxPrinterError.NoError, (uint?)printerMechaParam.MediaID);
     }
 
     /// <summary>
@@ -352,7 +352,7 @@ namespace MediaAssistant.Printers
     public PROFILE_TYPE GetTargetProfileType(uint mediaID)
     {
       OptionInfoP205 info;
-      if(EmxSdk.GetEMXInfo(Series, mediaID, out info) != EMXResult.Success)
+      if(EmxSdk.GetEMXInfo(Series, mediaID, out info) != EMXResult.OK)
       {
         return PROFILE_TYPE.RGB;
       }

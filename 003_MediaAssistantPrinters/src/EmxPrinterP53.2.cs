@@ -18,14 +18,14 @@ namespace MediaAssistant.Printers
         /// </summary>
         public override string QueryParam => Series switch
         {
-            Printers.EmxSeries.SCP5300 => "scp53xx",
+            SCP5300 => "scp53xx",
             _ => "scp53xx",
         }; 
 
         public override string EmxSeries => Series switch
         {
-            Printers.EmxSeries.SCP5300 => Printers.EmxSeries.SCP5300,
-            _ => Printers.EmxSeries.SCP5300,
+            SCP5300 => SCP5300,
+            _ => SCP5300,
         };
 
         #endregion
@@ -91,7 +91,7 @@ namespace MediaAssistant.Printers
             // uint.MaxValue is passed as the id to request the whole standard-media list rather
             // than one entry.
             var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP53>(_handle, uint.MaxValue, EP_MediaType.StandardMediaP53);
-            if (result.Error == EP_Error.OK)
+            if (result.Error == EP_Error.NoError)
             {
                 for (int i = 0; i < result.Value.Length; i++)
                 {
@@ -114,7 +114,7 @@ namespace MediaAssistant.Printers
             // Same request for user media; each entry then takes its vendor name from EMX where
             // EMX knows the id.
             var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP53>(_handle, uint.MaxValue, EP_MediaType.UserMediaP53);
-            if (result.Error == EP_Error.OK)
+            if (result.Error == EP_Error.NoError)
             {
                 for (int i = 0; i < result.Value.Length; i++)
                 {
@@ -135,9 +135,9 @@ namespace MediaAssistant.Printers
         {
             //まずは標準メディア一覧にEMX IDが存在するか確認する
             var standardMediaListResult = await PrinterIF.EP_GetStandardMediaSummaryAsync(_handle);
-            if (standardMediaListResult.Error != EP_Error.OK)
+            if (standardMediaListResult.Error != EP_Error.NoError)
             {
-                return Result.New(EmxPrinterError.PrintServiceError, (CPBCommon)null);
+                return Result.New(EmxPrinterError.PrinterAccess, (CPBCommon)null);
             }
 
             //あればGetMediaInfoで取得（標準メディア）
@@ -162,9 +162,9 @@ namespace MediaAssistant.Printers
         {
             //まずは標準メディア一覧にEMX IDが存在するか確認する
             var standardMediaListResult = await PrinterIF.EP_GetStandardMediaSummaryAsync(_handle);
-            if (standardMediaListResult.Error != EP_Error.OK)
+            if (standardMediaListResult.Error != EP_Error.NoError)
             {
-                return Result.New(EmxPrinterError.PrintServiceError, (CPBCommon)null);
+                return Result.New(EmxPrinterError.PrinterAccess, (CPBCommon)null);
             }
 
             //あればGetMediaInfoで取得（標準メディア）
@@ -184,7 +184,7 @@ namespace MediaAssistant.Printers
         protected override async Task<Result<EmxPrinterError, CPBCommon>> GetStandardMediaMechaParamAsync(uint emxId) 
         {
             var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP53>(_handle, emxId, EP_MediaType.StandardMediaP53);
-            if (result.Error != EP_Error.OK) 
+            if (result.Error != EP_Error.NoError) 
             {
                 return Result.New(ToEmxPrinterError(result.Error), (CPBCommon)null);
             }
@@ -193,19 +193,19 @@ namespace MediaAssistant.Printers
             var mechaParam = result.Value[0];
             SetStandardMediaMechaParamFromEmx(ref mechaParam);
 
-            return Result.New(EmxPrinterError.Ok, (CPBCommon)mechaParam);
+            return Result.New(EmxPrinterError.NoError, (CPBCommon)mechaParam);
         }
 
         protected override async Task<Result<EmxPrinterError, CPBCommon>> GetUserMediaMechaParamAsync(uint emxId)
         {
             var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP53>(_handle, emxId, EP_MediaType.UserMediaP53);
-            if (result.Error == EP_Error.OK)
+            if (result.Error == EP_Error.NoError)
             {
                 //ベンダー名をEMX情報に置き換える
                 var mechaParam = result.Value[0];
                 SetVendorNameFromEmx(ref mechaParam);
 
-                return Result.New(EmxPrinterError.Ok, (CPBCommon)mechaParam);
+                return Result.New(EmxPrinterError.NoError, (CPBCommon)mechaParam);
             }
 
             //プリンタに入っておらずEMXには存在する場合はEMX情報で取得
@@ -218,7 +218,7 @@ namespace MediaAssistant.Printers
                     // affects the result if the two queries disagree.
                     SetVendorNameFromEmx(ref mecha);
 
-                    return Result.New(EmxPrinterError.Ok, (CPBCommon)mecha);
+                    return Result.New(EmxPrinterError.NoError, (CPBCommon)mecha);
                 }
             }
 
@@ -230,13 +230,13 @@ namespace MediaAssistant.Printers
         protected async Task<Result<EmxPrinterError, CPBCommon>> GetUserMediaMechaParamOnPrinterAsync(uint emxId)
         {
             var result = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP53>(_handle, emxId, EP_MediaType.UserMediaP53);
-            if (result.Error == EP_Error.OK)
+            if (result.Error == EP_Error.NoError)
             {
                 //ベンダー名をEMX情報に置き換える
                 var mechaParam = result.Value[0];
                 SetVendorNameFromEmx(ref mechaParam);
 
-                return Result.New(EmxPrinterError.Ok, (CPBCommon)mechaParam);
+                return Result.New(EmxPrinterError.NoError, (CPBCommon)mechaParam);
             }
 
             return Result.New(ToEmxPrinterError(result.Error), (CPBCommon)null);
@@ -254,10 +254,10 @@ namespace MediaAssistant.Printers
                 EmxSdk.GetEMXInfo(Series, emxId, out MechaParamP53 mechaParam);
             if (emxInfoResult != EMXResult.OK)
             {
-                return Result.New(EmxPrinterError.UndefinedError, (CPBCommon)null);
+                return Result.New(EmxPrinterError.Unknown, (CPBCommon)null);
             }
 
-            return Result.New(EmxPrinterError.Ok, (CPBCommon)mechaParam);
+            return Result.New(EmxPrinterError.NoError, (CPBCommon)mechaParam);
         }
         
 
@@ -274,11 +274,11 @@ namespace MediaAssistant.Printers
                 var createRet = EmxSdk.CreateEMXFile(Series, emxId, emxValue, emxProfiles, out var tmpEMXInfo);
                 if (createRet != EMXResult.OK)
                 {
-                    return (Result<EmxPrinterError, uint?>)Result.New(EmxPrinterError.CreateEmxFileError);
+                    return (Result<EmxPrinterError, uint?>)Result.New(EmxPrinterError.CreateMedia);
                 }
 
                 var tmpMecha = GetEmxMechaParam(tmpEMXInfo.id);
-                if (tmpMecha.Error != EmxPrinterError.Ok)
+                if (tmpMecha.Error != EmxPrinterError.NoError)
                 {
                     return (Result<EmxPrinterError, uint?>)Result.New(tmpMecha.Error);
                 }
@@ -296,13 +296,13 @@ namespace MediaAssistant.Printers
             {
                 // Error results still carry the media id so the caller can tell which media
                 // failed.
-                return Result.New(EmxPrinterError.EditEMXFileError, (uint?)printerValue.MediaID);
+                return Result.New(EmxPrinterError.EditMedia, (uint?)printerValue.MediaID);
             }
 
             var ret = EmxSdk.EditEMXFile(Series, emxId, printerValue, emxInfos, out var emxInfo);
             if (ret != EMXResult.OK)
             {
-                return Result.New(EmxPrinterError.EditEMXFileError, (uint?)printerValue.MediaID);
+                return Result.New(EmxPrinterError.EditMedia, (uint?)printerValue.MediaID);
             }
 
             // The printer is written only when the media is marked as on the printer and a
@@ -311,7 +311,7 @@ namespace MediaAssistant.Printers
             if (isOnPrinterMedia)
             {
                 var checkEmxIDResult = await PrinterIF.EP_GetMediaInfoIDAsync<MechaParamP53>(_handle, emxId, EP_MediaType.UserMediaP53);
-                if (checkEmxIDResult.Error == EP_Error.OK)
+                if (checkEmxIDResult.Error == EP_Error.NoError)
                 {
                     var result = await PrinterIF.EP_EditMediaInfoIDAsync(_handle, emxId, printerValue);
                     var emxPrinterErr = ToEmxPrinterError(result);
@@ -319,7 +319,7 @@ namespace MediaAssistant.Printers
                 }
             }
 
-            return Result.New(EmxPrinterError.Ok, (uint?)printerValue.MediaID);
+            return Result.New(EmxPrinterError.NoError, (uint?)printerValue.MediaID);
         }
 
     }

@@ -26,10 +26,10 @@ namespace MediaAssistant.Printers
             {
                 switch (Series)
                 {
-                    case SeriesName.SCP900:
-                    case SeriesName.SCPX1VL: return "scp9xx";
-                    case SeriesName.SCP700:
-                    case SeriesName.SCPX1V: return "scp7xx";
+                    case SCP900:
+                    case SCPX1VL: return "scp9xx";
+                    case SCP700:
+                    case SCPX1V: return "scp7xx";
                     default: return "";
                 }
             }
@@ -84,7 +84,7 @@ namespace MediaAssistant.Printers
         protected void SetStandardMediaMechaParamFromEmx(ref MechaParamP900 standardMechaParam)
         {
             // If the EMX lookup fails, the printer's values are left unchanged.
-            if (EmxSdk.GetEMXInfo(this.Series, standardMechaParam.MediaID, out MechaParamP900 emxMechaParam) == EMXResult.SUCCESS)
+            if (EmxSdk.GetEMXInfo(this.Series, standardMechaParam.MediaID, out MechaParamP900 emxMechaParam) == EMXResult.OK)
             {
                 // 商品名はPDLのものをそのまま使う。
                 standardMechaParam.MediaName.CopyTo(emxMechaParam.MediaName, 0);
@@ -102,7 +102,7 @@ namespace MediaAssistant.Printers
         {
             // Only the vendor comes from EMX; all other fields keep the printer's values, and a
             // failed lookup leaves the vendor as read.
-            if (EmxSdk.GetEMXInfo(this.Series, userMechaParam.MediaID, out MechaParamP900 emxMechaParam) == EMXResult.SUCCESS)
+            if (EmxSdk.GetEMXInfo(this.Series, userMechaParam.MediaID, out MechaParamP900 emxMechaParam) == EMXResult.OK)
             {
                 userMechaParam.Vendor = emxMechaParam.Vendor;
             }
@@ -230,7 +230,7 @@ namespace MediaAssistant.Printers
                 return Result.New(EmxPrinterError.NoError, (CPBCommon)mechaParam900);
             }
             else if ((mechaParam.Error == EP_Error.NotFound) &&
-                (EmxSdk.GetEMXInfo(Series, emxId, out MechaParamP900 param) == EMXResult.SUCCESS))
+                (EmxSdk.GetEMXInfo(Series, emxId, out MechaParamP900 param) == EMXResult.OK))
             {
                 // This looks up the same ID again only to refresh the vendor, which is kept for
                 // the commercial media case.
@@ -270,9 +270,9 @@ namespace MediaAssistant.Printers
 
             var ret2 = EmxSdk.GetEMXInfo(Series, emxId, out MechaParamP900 emxMechaParam);
 
-            if (ret != EMXResult.SUCCESS)
+            if (ret != EMXResult.OK)
             {
-                return Result.New(EmxPrinterError.NoMediaInfomation, (CPBCommon)null);
+                return Result.New(EmxPrinterError.NotFound, (CPBCommon)null);
             }
 
             return Result.New(EmxPrinterError.NoError, (CPBCommon)emxMechaParam);
@@ -305,9 +305,9 @@ namespace MediaAssistant.Printers
             {
                 var printerProfileArray = profiles.Select(o => o.ToPrinterValue()).ToArray();
                 var printerMechaParamOrig = mechaParam.ToPrinterValue();
-                if (EmxSdk.CreateEMXFile(Series, emxId, printerMechaParamOrig, printerProfileArray, out EMX_INFO_1 createdEmx) != EMXResult.SUCCESS)
+                if (EmxSdk.CreateEMXFile(Series, emxId, printerMechaParamOrig, printerProfileArray, out EMX_INFO_1 createdEmx) != EMXResult.OK)
                 {
-                    return Result.New(EmxPrinterError.CreateMediaFailed);
+                    return Result.New(EmxPrinterError.CreateMedia);
                 }
                 // The read-back uses the ID of the created EMX, which may differ from emxId.
                 var emxMechaParamResult = GetEmxMechaParam(createdEmx.id);
@@ -318,18 +318,18 @@ namespace MediaAssistant.Printers
                 printerMechaParam = emxMechaParamResult.Value;
             }
 
-            // Any failure from here on is reported as NoRemotePrinter but still carries the
+            // Any failure from here on is reported as PrinterConnection but still carries the
             // MediaID.
-            if (EmxSdk.GetEMXInfo(Series, emxId, out EMX_PROFILE_INFO_1[] profileInfos) != EMXResult.SUCCESS)
+            if (EmxSdk.GetEMXInfo(Series, emxId, out EMX_PROFILE_INFO_1[] profileInfos) != EMXResult.OK)
             {
-                return Result.New(EmxPrinterError.NoRemotePrinter, (uint?)printerMechaParam.MediaID);
+                return Result.New(EmxPrinterError.PrinterConnection, (uint?)printerMechaParam.MediaID);
             }
 
             // The current profile infos are passed back in unchanged, so the edit changes only the
             // mecha params.
-            if (EmxSdk.EditEMXFile(Series, emxId, printerMechaParam, profileInfos, out EMX_INFO_1 editedEmx) != EMXResult.SUCCESS)
+            if (EmxSdk.EditEMXFile(Series, emxId, printerMechaParam, profileInfos, out EMX_INFO_1 editedEmx) != EMXResult.OK)
             {
-                return Result.New(EmxPrinterError.NoRemotePrinter, (uint?)printerMechaParam.MediaID);
+                return Result.New(EmxPrinterError.PrinterConnection, (uint?)printerMechaParam.MediaID);
             }
 
             // The printer is updated only if the media is flagged as on-printer and the printer

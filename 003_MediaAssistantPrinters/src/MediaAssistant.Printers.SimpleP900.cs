@@ -231,17 +231,17 @@ namespace MediaAssistant.Printers {
             // missing type is filled with an empty-path placeholder whose mode name is taken from
             // a sibling profile in the same group.
             foreach(var group in profileInfo
-                .Where(o=> o.Type == Core.Entities.ProfileTypes.Cmyk || o.Type == Core.Entities.ProfileTypes.Rgb || o.Type == Core.Entities.ProfileTypes.Cmyk2Rgb)
+                .Where(o=> o.Type == Core.Entities.ProfileTypes.CMYK || o.Type == Core.Entities.ProfileTypes.RGB || o.Type == Core.Entities.ProfileTypes.CMYK2RGB)
                 .GroupBy(o=> o.PMI))
             {
-                var rgb = group.FirstOrDefault(o => o.Type == Core.Entities.ProfileTypes.Rgb);
-                var cmyk = group.FirstOrDefault(o => o.Type == Core.Entities.ProfileTypes.Cmyk);
-                var cmyk2rgb = group.FirstOrDefault(o => o.Type == Core.Entities.ProfileTypes.Cmyk2Rgb);
+                var rgb = group.FirstOrDefault(o => o.Type == Core.Entities.ProfileTypes.RGB);
+                var cmyk = group.FirstOrDefault(o => o.Type == Core.Entities.ProfileTypes.CMYK);
+                var cmyk2rgb = group.FirstOrDefault(o => o.Type == Core.Entities.ProfileTypes.CMYK2RGB);
                 EditProfileInfoList.Add(new EditProfileInfo {
                     PMI = group.Key,
-                    RGBPforile = rgb ?? new Core.Entities.IccProfileInfo(group.Key, Core.Entities.ProfileTypes.Rgb, "", cmyk.ModeName),
-                    CMYKPforile=cmyk ?? new Core.Entities.IccProfileInfo(group.Key, Core.Entities.ProfileTypes.Cmyk, "", rgb.ModeName),
-                    CMYK2RGBPforile = cmyk2rgb ?? new Core.Entities.IccProfileInfo(group.Key, Core.Entities.ProfileTypes.Cmyk2Rgb, "", rgb?.ModeName ?? cmyk?.ModeName)
+                    RGBPforile = rgb ?? new Core.Entities.IccProfileInfo(group.Key, Core.Entities.ProfileTypes.RGB, "", cmyk.ModeName),
+                    CMYKPforile=cmyk ?? new Core.Entities.IccProfileInfo(group.Key, Core.Entities.ProfileTypes.CMYK, "", rgb.ModeName),
+                    CMYK2RGBPforile = cmyk2rgb ?? new Core.Entities.IccProfileInfo(group.Key, Core.Entities.ProfileTypes.CMYK2RGB, "", rgb?.ModeName ?? cmyk?.ModeName)
                 });
             }
             var defaultInfo = EditProfileInfoList.FirstOrDefault(o => EmxInfo.RecommendPmi > 0 && o.PMI == EmxInfo.RecommendPmi);
@@ -368,7 +368,7 @@ namespace MediaAssistant.Printers {
             var profileInfo = printer.GetProfileInfo(emxId);
             // Null means the printer returned an error or the EMX or profile info was missing.
             // Callers must handle null.
-            if (mechaResult.Error != Core.Entities.EmxPrinterError.Success || emxInfo == null || profileInfo == null)
+            if (mechaResult.Error != Core.Entities.EmxPrinterError.NoError || emxInfo == null || profileInfo == null)
                 return null;
             var param = mechaResult.Value;
             // The concrete view model is chosen by the runtime type of the mecha params. An
@@ -456,7 +456,7 @@ namespace MediaAssistant.Printers {
                 }
                 switch (type)
                 {
-                    case Core.Entities.ProfileTypes.Rgb:
+                    case Core.Entities.ProfileTypes.RGB:
                         this.RGBProfilePath = path;
                         // The chosen file is applied to every PMI entry, not only the default one,
                         // so ProfileInfo reports the same path for each PMI.
@@ -464,13 +464,13 @@ namespace MediaAssistant.Printers {
                         OnPropertyChanged("RGBProfileName");
                         OnPropertyChanged("RGBProfilePath");
                         break;
-                    case Core.Entities.ProfileTypes.Cmyk:
+                    case Core.Entities.ProfileTypes.CMYK:
                         this.CMYKProfilePath = path;
                         EditProfileInfoList.ForEach(o => o.CMYKPforile.Path = path);
                         OnPropertyChanged("CMYKProfileName");
                         OnPropertyChanged("CMYKProfilePath");
                         break;
-                    case Core.Entities.ProfileTypes.Cmyk2Rgb:
+                    case Core.Entities.ProfileTypes.CMYK2RGB:
                         this.CMYK2RGBProfilePath = path;
                         EditProfileInfoList.ForEach(o => o.CMYK2RGBPforile.Path = path);
                         OnPropertyChanged("CMYK2RGBProfileName");

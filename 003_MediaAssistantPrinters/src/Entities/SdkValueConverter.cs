@@ -18,7 +18,7 @@ namespace MediaAssistant.Printers.Entities
 		public static EMX_PROFILE_INFO_1 ToPrinterValue(this IccProfileInfo self) => new EMX_PROFILE_INFO_1
 		{
 			pmi = self.PMI,
-			type = self.Type,
+			type = (PROFILE_TYPE)self.Type,
 			path = UTF8.Encode(self.Path, 260),
 			mode_name = UTF8.Encode(self.ModeName, 64)
 		};
@@ -27,7 +27,7 @@ namespace MediaAssistant.Printers.Entities
 		public static IccProfileInfo ToAppValue(this EMX_PROFILE_INFO_1 self) => new IccProfileInfo
 		(
 			self.pmi,
-			self.type,
+			(ProfileTypes)self.type,
 			UTF8.Decode(self.path),
 			UTF8.Decode(self.mode_name)
 		);

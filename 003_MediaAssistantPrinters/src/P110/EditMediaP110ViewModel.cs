@@ -7,9 +7,7 @@ using System.Threading.Tasks;
 using MediaAssistant.Core.Entities;
 using MediaAssistant.Core.Services;
 using MediaAssistant.Core.UseCases.MediaManagement;
-using MediaAssistant.Printers.Logging;
 using MediaAssistant.Printers.Properties;
-using MediaAssistant.Printers.ViewModels;
 using MediaAssistant.Printers.SDK;
 
 namespace MediaAssistant.Printers.P110

@@ -49,12 +49,12 @@ namespace MediaAssistant.Printers.P110
             // The media name is stored encoded and is decoded as UTF-8 for display.
             this.MediaName = EncodingExtensions.Decode(Encoding.UTF8, mechaParam.MediaName);
             this.Vendor = mechaParam.Vendor;
-            this.RecordStatus = emxInfo is null ? RecordStatusType.Normal : RecordStatusType.EMX;
+            this.RecordStatus = emxInfo is null ? RecordStatusType.NotAcquired : RecordStatusType.Applied;
             this.MediaType = mediaType;
             this.IsSupportPSUnit = false;
             // Only user media can be edited, and genuine media can never be removed.
-            this.CanEdit = this.MediaType == MediaType.User;
-            this.CanRemove = this.MediaType != MediaType.Genuine;
+            this.CanEdit = this.MediaType == MediaType.Cloned;
+            this.CanRemove = this.MediaType != MediaType.Standard;
             // Without EMX information the record has no EMX path or file name, and
             // HasEmxInformation is false.
             this.HasEmxInformation = emxInfo?.HasInformation ?? false;
@@ -130,11 +130,11 @@ namespace MediaAssistant.Printers.P110
             var type = EmxSdk.GetEMXType(nameof(MediaTypesP110), emxId);
             if (type is EMX_TYPE.Genuine)
             {
-                return EMXType.EMX1;
+                return EMXType.Genuine;
             }
             else if (type is EMX_TYPE.EMYv2)
             {
-                return EMXType.EMY2;
+                return EMXType.EMYv2;
             }
             else if (type is EMX_TYPE.EMY)
             {
@@ -144,7 +144,7 @@ namespace MediaAssistant.Printers.P110
             {
                 return EMXType.EPML;
             }
-            return EMXType.None;
+            return EMXType.NONE;
         }
         #endregion
     }

@@ -419,7 +419,7 @@ namespace MediaAssistant.Printers.P205
             {
                 HasPSUnit = await p205.HasPSUnitAsync();
                 // The target profile is set to PS whatever the query returns.
-                TargetProfile = ProfileTypes.PS;
+                TargetProfile = ProfileTypes.CMYK;
             }
         }
 

@@ -55,7 +55,7 @@ namespace MediaAssistant.Printers.P205 {
             Group = mechaParam.MediaCategory;
             MediaName = Encoding.UTF8.Decode(mechaParam.MediaName);
             Vendor = mechaParam.Vendor;
-            RecordStatus = emxInfo != null ? RecordStatusType.EmxData : RecordStatusType.AvailableOnPrinter;
+            RecordStatus = emxInfo != null ? RecordStatusType.Applied : RecordStatusType.NotAcquired;
             MediaType = mediaType;
             // The PS unit counts as supported only when the decoded profile name is neither null
             // nor empty.
@@ -63,8 +63,8 @@ namespace MediaAssistant.Printers.P205 {
             IsSupportPSUnit = !string.IsNullOrEmpty(iccProfName);
             // Only user-created media can be edited, while anything but factory media can be
             // removed.
-            CanEdit = MediaType == MediaType.UserCreated;
-            CanRemove = MediaType != MediaType.Factory;
+            CanEdit = MediaType == MediaType.Cloned;
+            CanRemove = MediaType != MediaType.Standard;
             HasEmxInformation = emxInfo?.HasInformation ?? false;
             EmxPath = emxInfo?.FilePath;
             EmxFileName = emxInfo?.FileName;
@@ -107,7 +107,7 @@ namespace MediaAssistant.Printers.P205 {
             } else if(type == EMX_TYPE.EPML || type == EMX_TYPE.EPML_Kadenz) {
                 return EMXType.EPML;
             } else {
-                return EMXType.Others;
+                return EMXType.NONE;
             }
         }
     }

@@ -7,10 +7,7 @@ using MediaAssistant.Printers.SDK;
 using System;
 using System.Collections;
 using System.ComponentModel.DataAnnotations;
-using MediaAssistant.Printers.Enums;
-using MediaAssistant.Printers.Parsers;
 using MediaAssistant.Printers.Properties;
-using MediaAssistant.Core.Services.Impl;
 
 namespace MediaAssistant.Printers.P53
 {

@@ -57,11 +57,11 @@ namespace MediaAssistant.Printers.P53
             Vendor = mechaParam.Vendor;
             // A null emxInfo gives NoInformation, a false HasEmxInformation, and null EMX path and
             // file name.
-            RecordStatus = emxInfo != null ? RecordStatusType.HasInformation : RecordStatusType.NoInformation;
+            RecordStatus = emxInfo != null ? RecordStatusType.Applied : RecordStatusType.NotAcquired;
             MediaType = mediaType;
             IsSupportPSUnit = false;
-            CanEdit = MediaType == MediaType.UserCustom;
-            CanRemove = MediaType != MediaType.Built_In;
+            CanEdit = MediaType == MediaType.Cloned;
+            CanRemove = MediaType != MediaType.Standard;
             HasEmxInformation = emxInfo?.HasInformation == true;
             EmxPath = emxInfo?.FilePath;
             EmxFileName = emxInfo?.FileName;
@@ -100,8 +100,8 @@ namespace MediaAssistant.Printers.P53
             if (eEmxType == EMX_TYPE.EMY) return EMXType.EMY;
             // The EPML and EPML_Kadenz types are both shown as EPMLX. Anything else becomes
             // No_emx.
-            if (eEmxType == EMX_TYPE.EPML || eEmxType == EMX_TYPE.EPML_Kadenz) return EMXType.EPMLX;
-            return EMXType.No_emx;
+            if (eEmxType == EMX_TYPE.EPML || eEmxType == EMX_TYPE.EPML_Kadenz) return EMXType.EPML;
+            return EMXType.NONE;
         }
     }
 }

@@ -27,14 +27,14 @@ namespace MediaAssistant.Printers.P75
             this.Group = mechaParam.MediaCategory;
             this.MediaName = Encoding.UTF8.Decode(mechaParam.MediaName);
             this.Vendor = mechaParam.Vendor;
-            this.RecordStatus = emxInfo != null ? RecordStatusType.Valid : RecordStatusType.Invalid;
+            this.RecordStatus = emxInfo != null ? RecordStatusType.Applied : RecordStatusType.NotAcquired;
             this.MediaType = mediaType;
 
             var iccProfile = mechaParam.IccProfile != null ? Encoding.UTF8.Decode(mechaParam.IccProfile) : null;
             // PS unit support is inferred only from a non-empty decoded ICC profile.
             this.IsSupportPSUnit = string.IsNullOrEmpty(iccProfile) ? false : true;
-            this.CanEdit = MediaType == MediaType.UserCustom ? true : false;
-            this.CanRemove = MediaType == MediaType.Factory ? false : true;
+            this.CanEdit = MediaType == MediaType.Cloned ? true : false;
+            this.CanRemove = MediaType == MediaType.Standard ? false : true;
             this.HasEmxInformation = emxInfo?.HasInformation ?? false;
             this.EmxPath = emxInfo?.FilePath;
             this.EmxFileName = emxInfo?.FileName;
@@ -73,7 +73,7 @@ namespace MediaAssistant.Printers.P75
             }
             if (oemType == EMX_TYPE.EMYv2)
             {
-                return EMXType.EMY2;
+                return EMXType.EMYv2;
             }
             if (oemType == EMX_TYPE.EMY)
             {
@@ -83,7 +83,7 @@ namespace MediaAssistant.Printers.P75
             {
                 return EMXType.EPML;
             }
-            return EMXType.User;
+            return EMXType.NONE;
         }
 
         public static readonly Dictionary<int, string> MediaTypesP75 = new Dictionary<int, string>()

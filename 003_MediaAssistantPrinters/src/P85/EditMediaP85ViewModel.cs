@@ -684,7 +684,7 @@ namespace MediaAssistant.Printers.P85
                 // TargetProfile raises its change notice. HasPSUnit itself raises no change
                 // notice.
                 HasPSUnit = await p.HasPSUnitAsync();
-                TargetProfile = ProfileTypes.HQPhoto;
+                TargetProfile = ProfileTypes.RGB;
             }
         }
     }

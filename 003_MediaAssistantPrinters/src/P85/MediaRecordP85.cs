@@ -91,15 +91,15 @@ namespace MediaAssistant.Printers.P85
             Group = mechaParam.MediaCategory;
             MediaName = Encoding.UTF8.Decode(mechaParam.MediaName);
             Vendor = mechaParam.Vendor;
-            RecordStatus = emxInfo != null ? RecordStatusType.Installed : RecordStatusType.Default;
+            RecordStatus = emxInfo != null ? RecordStatusType.Applied : RecordStatusType.NotAcquired;
             MediaType = mediaType;
             // A null ICC profile stays null, which makes IsSupportPSUnit false, as an empty
             // decoded name does.
             var iccProfileName = mechaParam.IccProfile != null ? Encoding.UTF8.Decode(mechaParam.IccProfile) : null;
             IsSupportPSUnit = !string.IsNullOrEmpty(iccProfileName);
             // Only user-custom media are editable, while every type except System is removable.
-            CanEdit = MediaType == MediaType.UserCustom;
-            CanRemove = MediaType != MediaType.System;
+            CanEdit = MediaType == MediaType.Cloned;
+            CanRemove = MediaType != MediaType.Other;
             HasEmxInformation = emxInfo?.HasInformation ?? false;
             EmxPath = emxInfo?.FilePath;
             EmxFileName = emxInfo?.FileName;
@@ -158,11 +158,11 @@ namespace MediaAssistant.Printers.P85
         public EMXType GetEMXType(uint emxId)
         {
             var emxType = MediaAssistant.Printers.SDK.EmxSdk.GetEMXType("MediaTypesP85", emxId);
-            if (emxType == MediaAssistant.Printers.SDK.EMX_TYPE.Genuine) return EMXType.Standard;
-            if (emxType == MediaAssistant.Printers.SDK.EMX_TYPE.EMYv2) return EMXType.ThirdParty;
-            if (emxType == MediaAssistant.Printers.SDK.EMX_TYPE.EMY) return EMXType.Legacy;
+            if (emxType == MediaAssistant.Printers.SDK.EMX_TYPE.Genuine) return EMXType.Genuine;
+            if (emxType == MediaAssistant.Printers.SDK.EMX_TYPE.EMYv2) return EMXType.EMYv2;
+            if (emxType == MediaAssistant.Printers.SDK.EMX_TYPE.EMY) return EMXType.EMY;
             if (emxType == MediaAssistant.Printers.SDK.EMX_TYPE.EPML || emxType == MediaAssistant.Printers.SDK.EMX_TYPE.EPML_Kadenz) return EMXType.EPML;
-            return EMXType.Unknown;
+            return EMXType.NONE;
         }
     }
 }

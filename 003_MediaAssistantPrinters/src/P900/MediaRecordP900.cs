@@ -24,13 +24,13 @@ namespace MediaAssistant.Printers.P900 {
             // The media name arrives as encoded bytes and is decoded as UTF-8 for display.
             MediaName = SDK.EncodingExtensions.Decode(System.Text.Encoding.UTF8, mechaParam.MediaName);
             Vendor = mechaParam.Vendor;
-            RecordStatus = emxInfo != null ? Core.UseCases.MediaManagement.RecordStatusType.EMX : Core.UseCases.MediaManagement.RecordStatusType.Standard;
+            RecordStatus = emxInfo != null ? Core.UseCases.MediaManagement.RecordStatusType.Applied : Core.UseCases.MediaManagement.RecordStatusType.NotAcquired;
             MediaType = mediaType;
             IsSupportPSUnit = false;
             // Only Standard media can be edited, while everything except Factory media can be
             // removed.
             CanEdit = MediaType == Core.UseCases.MediaManagement.MediaType.Standard;
-            CanRemove = MediaType != Core.UseCases.MediaManagement.MediaType.Factory;
+            CanRemove = MediaType != Core.UseCases.MediaManagement.MediaType.Standard;
             HasEmxInformation = emxInfo?.HasInformation ?? false;
             EmxPath = emxInfo?.FilePath;
             EmxFileName = emxInfo?.FileName;
@@ -116,7 +116,7 @@ namespace MediaAssistant.Printers.P900 {
                 return Core.UseCases.MediaManagement.EMXType.EPML;
             }
 
-            return Core.UseCases.MediaManagement.EMXType.NotEMX;
+            return Core.UseCases.MediaManagement.EMXType.NONE;
 
         }
 

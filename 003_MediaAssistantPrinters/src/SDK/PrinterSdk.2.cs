@@ -225,7 +225,7 @@ namespace MediaAssistant.Printers.SDK
 		{
 			// Encoded before the type dispatch, so a null printer name throws from the encoder
 			// even when the media type would be unsupported.
-			byte[] encoded = Encoding.UTF8.GetBytes(in_printerName);
+			byte[] encoded = Encoding.UTF8.Encode(in_printerName);
 			CPBCommon cPBCommon = in_media;
 			if (cPBCommon != null)
 			{
@@ -382,7 +382,7 @@ namespace MediaAssistant.Printers.SDK
 			// The name is sent as UTF-8 bytes, not through the Ansi marshaller, so non-ASCII
 			// printer names reach the library as UTF-8. The return value is the handle passed to
 			// the other calls.
-			return EP_OpenPrinter(Encoding.UTF8.GetBytes(in_printerName), EP_OpenType.PrinterName);
+			return EP_OpenPrinter(Encoding.UTF8.Encode(in_printerName), EP_OpenType.PrinterName);
 		}
 
 		public static EP_Error EP_GetDeviceList(out DEVICE_INFO_1[] out_devices)

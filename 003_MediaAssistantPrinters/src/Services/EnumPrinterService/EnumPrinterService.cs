@@ -1,7 +1,5 @@
-using MediaAssistant.Comptrollers;
 using MediaAssistant.Core.Entities;
 using MediaAssistant.Core.UseCases.PrinterEnumration;
-using MediaAssistant.EntityDataModel;
 using MediaAssistant.Printers.SDK;
 using System;
 using System.Collections.Generic;
@@ -12,14 +10,14 @@ using System.Windows;
 namespace MediaAssistant.Printers.Services.EnumPrinterService
 {
     /// <summary>
-    /// Lists attached printers as EnumPrinterItem; the secured mode pairs serials and online state,
+    /// Lists attached printers as EnumPrinterItem; Normal mode pairs serials and online state,
     /// otherwise every printer gets the default serial and is reported online.
     /// </summary>
     public class EnumPrinterService : IEnumPrinterService
     {
         public IEnumerable<EnumPrinterItem> EnumPrinter()
         {
-            if (EmxPrinter.ActionMode == ActionModeType.SecurityMode)
+            if (EmxPrinter.ActionMode == ActionMode.Normal)
             {
                 var device_list = EmxPrinter.EnumDeviceList();
                 var serial_list = EmxPrinter.EnumSerialNoList();
@@ -34,7 +32,7 @@ namespace MediaAssistant.Printers.Services.EnumPrinterService
                     .Where(device => device is not null).ToArray();
             }
 
-            // Outside the secured mode no serial list is read, and every device is reported online
+            // In DriverOnly mode no serial list is read, and every device is reported online
             // whatever its state.
             return EmxPrinter.EnumDeviceList().Select
                 (device => new EnumPrinterItem
@@ -46,7 +44,7 @@ namespace MediaAssistant.Printers.Services.EnumPrinterService
 
         public async Task<IEnumerable<EnumPrinterItem>> EnumPrinterAsync()
         {
-            if (EmxPrinter.ActionMode == ActionModeType.SecurityMode)
+            if (EmxPrinter.ActionMode == ActionMode.Normal)
             {
                 // Devices are read before serials, matching the blocking version's order.
                 var device_list =  await EmxPrinter.EnumDeviceListAsync();
