@@ -34,7 +34,7 @@ namespace MediaAssistant
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
 
             var fileLogger = new FileLogger("%ALLUSERSPROFILE%/MIVOLIX/Mivolix Media Installer/log/UI");
-            fileLogger.Threshold = LogLevels.DEBUG;
+            fileLogger.Threshold = LogLevels.Debug;
 
             LoggerService.Initialize(fileLogger);
             _logger = LoggerService.GetLogger();
@@ -56,7 +56,7 @@ namespace MediaAssistant
             if (!IsAdmin())
             {
                 _logger.Error("Permissin Error: MediaInstaller needs administrator permission.", "Startup");
-                MessageBox.Show(MediaAssistant.Properties.Resources.Str_Message_Unknown_UnhandledError,MediaAssistant.Properties.Resources.Str_Common_App_Name);
+                MessageBox.Show(MediaAssistant.Printers.Properties.Resources.Str_Message_Unknown_UnhandledError,MediaAssistant.Printers.Properties.Resources.Str_Common_App_Name);
                 this.Shutdown();
                 return;
             }
@@ -64,7 +64,7 @@ namespace MediaAssistant
             if (!SingleInstanceAppChecker.Initialize())
             {
                 _logger.Info("Already running another instance.", "Startup");
-                MessageBox.Show(MediaAssistant.Properties.Resources.Str_Message_Startup_AlertMultipleStartup, MediaAssistant.Properties.Resources.Str_Common_App_Name);
+                MessageBox.Show(MediaAssistant.Printers.Properties.Resources.Str_Message_Startup_AlertMultipleStartup, MediaAssistant.Printers.Properties.Resources.Str_Common_App_Name);
                 IpcNortifier.Send(null);
                 this.Shutdown();
                 return;
@@ -96,12 +96,12 @@ namespace MediaAssistant
             {
                 case MainWindowViewModelErrors.PrinterNotFound:
                     _logger.Error("Failed to initialize window.", "Startup");
-                    MessageBox.Show(MediaAssistant.Properties.Resources.Str_Message_Startup_AlertDriverNotFound, MediaAssistant.Properties.Resources.Str_Common_App_Name);
+                    MessageBox.Show(MediaAssistant.Printers.Properties.Resources.Str_Message_Startup_AlertDriverNotFound, MediaAssistant.Printers.Properties.Resources.Str_Common_App_Name);
                     this.Shutdown();
                     return;
                 case MainWindowViewModelErrors.NotSupportedPrinter:
                     _logger.Error("Not supported printer.", "Startup");
-                    MessageBox.Show(MediaAssistant.Properties.Resources.Str_Message_Startup_AlertAppIsOld, MediaAssistant.Properties.Resources.Str_Common_App_Name);
+                    MessageBox.Show(MediaAssistant.Printers.Properties.Resources.Str_Message_Startup_AlertAppIsOld, MediaAssistant.Printers.Properties.Resources.Str_Common_App_Name);
                     this.Shutdown();
                     return;
                 default:
@@ -136,7 +136,7 @@ namespace MediaAssistant
 
         private ActionMode parseMode(IReadOnlyDictionary<string, string> argsDictionary)
         {
-            var mode = ActionMode.Full;
+            var mode = ActionMode.Normal;
             var modeString = argsDictionary.FirstOrDefault(arg => arg.Key.Equals(_argkeyMode)).Value;
             if (!string.IsNullOrEmpty(modeString) && modeString.Equals(_argvalDriverOnly))
             {
@@ -149,7 +149,7 @@ namespace MediaAssistant
         {
             _logger.Fatal("Unhandled exception is occured.", null);
             _logger.Fatal(e.ExceptionObject, null);
-            MessageBox.Show(MediaAssistant.Properties.Resources.Str_Message_Unknown_UnhandledError, MediaAssistant.Properties.Resources.Str_Common_App_Name);
+            MessageBox.Show(MediaAssistant.Printers.Properties.Resources.Str_Message_Unknown_UnhandledError, MediaAssistant.Printers.Properties.Resources.Str_Common_App_Name);
         }
     }
 }

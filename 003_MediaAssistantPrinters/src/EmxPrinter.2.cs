@@ -989,6 +989,8 @@ namespace MediaAssistant.Printers
           return EmxPrinterError.SetMedia;
         case EP_Error.InsufficientFreeSpaceOnPrinter:
           return EmxPrinterError.InsufficientBank;
+        case EP_Error.NotFound:
+          return EmxPrinterError.NotFound;
         case EP_Error.PrinterOffline:
         case EP_Error.PrinterBusy:
         case EP_Error.PrinterModeInvalid:

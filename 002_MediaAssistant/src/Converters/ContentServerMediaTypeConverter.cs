@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Windows.Data;
-using MediaAssistant.Properties;
+using MediaAssistant.Printers.Properties;
 
 namespace MediaAssistant.Converters
 {

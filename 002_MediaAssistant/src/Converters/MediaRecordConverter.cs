@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Data;
 using MediaAssistant.Properties;
 using MediaAssistant.Core.UseCases.MediaManagement;
-using static MediaAssistant.Utilities.Function;
 
 namespace MediaAssistant.Converters
 {

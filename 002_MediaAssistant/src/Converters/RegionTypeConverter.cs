@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 using MediaAssistant.Core.Entities;
-using MediaAssistant.Properties;
+using MediaAssistant.Printers.Properties;
 
 namespace MediaAssistant.Converters {
   /// <summary>

@@ -1,8 +1,8 @@
-using MediaAssistant.Common;
+using MediaAssistant.Printers.Common;
 using MediaAssistant.Core;
 using MediaAssistant.Core.Entities;
 using MediaAssistant.Core.UseCases.PrinterEnumration;
-using MediaAssistant.Properties;
+using MediaAssistant.Printers.Properties;
 using MediaAssistant.Services.ShowInformationService;
 using System;
 using System.Collections.Generic;
@@ -163,7 +163,7 @@ namespace MediaAssistant.ViewModels
 					var connectionPrinter = connectionPrinters.FirstOrDefault(p => p.Printer.QueueName.Equals(argsDictionary[_argkeyPrinter]));
 					if(connectionPrinter != null)
 					{
-						var modelName = connectionPrinter.Printer.EmxSeries;
+						var modelName = connectionPrinter.Printer.Series;
 						// For these series only, starting from an error code with -p opens the
 						// third-party media info tab, overriding the choice made above.
 						if (modelName == "SC-P900 Series" || modelName == "SC-PX1VL" || modelName == "SC-P700 Series" || modelName == "SC-PX1V")
@@ -308,32 +308,25 @@ namespace MediaAssistant.ViewModels
 
 			switch (result)
 			{
-				case PrinterEnumerationErrors.NotConnectStatus:
-				case PrinterEnumerationErrors.GetDevCapsFailed:
+				case PrinterEnumerationErrors.PrinterConnectionError:
 					_showMessageService.Show(Resources.Str_Message_Common_ErrorPrinterConnection, Resources.Str_Common_App_Name);
 					break;
-				case PrinterEnumerationErrors.LoadModuleFailed:
+				case PrinterEnumerationErrors.ApplicationConfigurationError:
 					//モジュール読み込み失敗
 					_showMessageService.Show(Resources.Str_Message_Common_ErrorLoadModule, Resources.Str_Common_App_Name);
 					break;
-				case PrinterEnumerationErrors.AdditionalError:
+				case PrinterEnumerationErrors.InsufficientBankError:
 					_showMessageService.Show(Resources.Str_Message_MediaManagement_ErrorNotSufficientMediaBank2, Resources.Str_Common_App_Name);
 					break;
 				// A converter failure is logged but not shown to the user.
-				case PrinterEnumerationErrors.ConvertToolFailed:
+				case PrinterEnumerationErrors.MediaSyncError:
 					logger.Error("Failed to run ConvertTool.");
 					break;
-				case PrinterEnumerationErrors.UnknownError:
-				// UnknownError and any value not listed here throw; only the known codes below
+				case PrinterEnumerationErrors.Unknown:
+				// Unknown and any value not listed here throw; only the known codes below
 				// pass silently.
 				default:
 					throw new Exception();
-				case PrinterEnumerationErrors.ExistsSameMediaList:
-				case PrinterEnumerationErrors.ExistsSameMediaName:
-				case PrinterEnumerationErrors.NotCorrespondingLayoutType:
-				case PrinterEnumerationErrors.DeviceOffline:
-				case PrinterEnumerationErrors.DeviceBusy:
-				case PrinterEnumerationErrors.SpecialModel:
 				case PrinterEnumerationErrors.NoError:
 					break;
 			}

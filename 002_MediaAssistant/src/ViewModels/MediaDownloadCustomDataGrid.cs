@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.Collections;
 using System.Collections.Specialized;
 
-using MediaAssistant.Common;
+using MediaAssistant.Printers.Common;
 
 namespace MediaAssistant.ViewModels
 {

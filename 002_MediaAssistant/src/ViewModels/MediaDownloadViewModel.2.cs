@@ -9,17 +9,17 @@ using System.Windows.Data;
 using System.Windows.Controls;
 using System.Collections;
 
-using MediaAssistant.Common;
+using MediaAssistant.Printers.Common;
 using MediaAssistant.Core.UseCases.MediaSearch;
 using MediaAssistant.Core.Entities;
 
-using Properties = MediaAssistant.Properties;
 using MediaAssistant.Core.Services;
 using MediaAssistant.Services.InformationMessageService;
 using MediaAssistant.Core.UseCases.MediaDownload;
 
 namespace MediaAssistant.ViewModels
 {
+    using Properties = MediaAssistant.Printers.Properties;
     internal class MediaDownloadViewModel : TabViewModelBase
     {
         /// <summary>
@@ -45,7 +45,7 @@ namespace MediaAssistant.ViewModels
         private IMediaDownloadDialogService _showMediaDialogService;
 
         // コンボボックスの選択データ
-        private RegionTypes selectedRegion = RegionTypes.Japan;
+        private RegionTypes selectedRegion = RegionTypes.Local;
         private ObservableCollection<KeyValuePair<int?, string>> mediaVendorList;
         private KeyValuePair<int?, string> selectedVendor;
         private ObservableCollection<KeyValuePair<int?, string>> mediaTypeList;
@@ -489,7 +489,7 @@ namespace MediaAssistant.ViewModels
                     this._showMessageService.Show(Properties.Resources.Str_Message_Common_ErrorNetConnection, Properties.Resources.Str_Common_App_Name);
                     break;
 
-                case MediaSearchErrors.ConnectionLost:
+                case MediaSearchErrors.PrinterConnectionError:
                     this._showMessageService.Show(Properties.Resources.Str_Message_Common_ErrorPrinterConnection, Properties.Resources.Str_Common_App_Name);
                     break;
             }
@@ -595,7 +595,7 @@ namespace MediaAssistant.ViewModels
                             this._showMessageService.Show(Properties.Resources.Str_Message_Common_ErrorNetConnection, Properties.Resources.Str_Common_App_Name);
                             break;
 
-                        case MediaSearchErrors.ConnectionLost:
+                        case MediaSearchErrors.PrinterConnectionError:
                             this._showMessageService.Show(Properties.Resources.Str_Message_Common_ErrorPrinterConnection, Properties.Resources.Str_Common_App_Name);
                             break;
                     }
@@ -608,13 +608,13 @@ namespace MediaAssistant.ViewModels
         }
 
         /// <summary>
-        /// The region argument is always Worldwide here, whatever SelectedRegion holds.
+        /// The region argument is always Global here, whatever SelectedRegion holds.
         /// SelectedPrinter must be non-null, because QueryParam is read without a null check.
         /// </summary>
         private async Task<MediaSearchErrors> SearchCurrentPage()
         {
             // 現在表示すべきページデータを取得する
-            var errors = await this._mediaSearchUseCase.SearchAll(this.SelectedPrinter, RegionTypes.Worldwide, SelectedVendor.Key, SelectedMediaType.Key, SelectedMediaGroup.Key, new List<string>() { SelectedPrinter.QueryParam });
+            var errors = await this._mediaSearchUseCase.Search(this.SelectedPrinter, RegionTypes.Global, SelectedVendor.Key, SelectedMediaType.Key, SelectedMediaGroup.Key, new List<string>() { SelectedPrinter.QueryParam }, RecordsPerPage, (this.CurrentPage - 1) * RecordsPerPage);
             // TotalPages is treated as a record count and clamped to at least 1, so an empty
             // result still yields one page; for example, 0 becomes 1, then ceil(1/20) = 1.
             var totalPages = Math.Max(this._mediaSearchUseCase.TotalPages, 1);
@@ -681,7 +681,7 @@ namespace MediaAssistant.ViewModels
                 // means a network failure. Failed entries are matched back to names by URL.
                 var errors = await this._mediaDownloadUseCase.Download(SelectedPrinter, downloads, false);
 
-                if (errors.Error == MediaDownloadErrors.None)
+                if (errors.Error == MediaDownloadErrors.NoError)
                 {
                     this._showMessageService.Show(Properties.Resources.Str_Message_MediaDownload_CompleteRegisterMedia, Properties.Resources.Str_Common_App_Name);
                 }
@@ -699,7 +699,7 @@ namespace MediaAssistant.ViewModels
                                                    );
 
                         string errorMessageID;
-                        if (errors.Error == MediaDownloadErrors.BankFull)
+                        if (errors.Error == MediaDownloadErrors.InsufficientBankError)
                         {
                             // バンクフルの場合はメッセージが異なる
                             errorMessageID = Properties.Resources.Str_Message_MediaDownload_ErrorRegisterMediaBankFull2;
@@ -784,7 +784,7 @@ namespace MediaAssistant.ViewModels
             {
                 // 成功＝固有プリンタに紐づくキーがフェッチされた
 
-                this.SelectedRegion = RegionTypes.Japan;
+                this.SelectedRegion = RegionTypes.Local;
                 var keys = _mediaSearchUseCase.Keys;
 
                 // 供給元を、キーから抽出

@@ -18,12 +18,12 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Xml.Linq;
-using MediaAssistant.Common;
+using MediaAssistant.Printers.Common;
 using MediaAssistant.Core.Entities;
 using MediaAssistant.Core.Services;
 using MediaAssistant.Core.UseCases.MediaManagement;
 using MediaAssistant.Printers.SDK;
-using MediaAssistant.Properties;
+using MediaAssistant.Printers.Properties;
 using MediaAssistant.Services.InformationMessageService;
 
 namespace MediaAssistant.ViewModels
@@ -114,7 +114,7 @@ namespace MediaAssistant.ViewModels
             // 取り込みバンク一覧を取得．同期が必要な場合は同期を行う
             var result = await RefreshMediaList(true);
 
-            if (result != MediaManagementErrors.Success)
+            if (result != MediaManagementErrors.NoError)
             {
                 ShowMessage(result);
             }
@@ -134,7 +134,7 @@ namespace MediaAssistant.ViewModels
             // 取り込みバンク一覧を取得．同期が必要な場合は同期を行う
             var result = await RefreshMediaList(true);
 
-            if (result != MediaManagementErrors.Success)
+            if (result != MediaManagementErrors.NoError)
             {
                 ShowMessage(result);
             }
@@ -310,7 +310,7 @@ namespace MediaAssistant.ViewModels
             // 取り込みバンク一覧を取得．同期が必要な場合は同期を行う
             var result = await RefreshMediaList(true, true);
 
-            if (result != MediaManagementErrors.Success)
+            if (result != MediaManagementErrors.NoError)
             {
                 ShowMessage(result);
             }
@@ -394,12 +394,12 @@ namespace MediaAssistant.ViewModels
                     return;
                 }
 
-                // An empty path list ends here. ShowMessage shows nothing for FileExportNoFiles,
+                // An empty path list ends here. ShowMessage shows nothing for Abort,
                 // so the user sees no message.
                 var exportPathList = _mediaManagementUseCase.MakeExportPathList(SelectedPrinter, selectMedia, InputVendorName);
                 if (exportPathList.Count == 0)
                 {
-                    ShowMessage(MediaManagementErrors.FileExportNoFiles);
+                    ShowMessage(MediaManagementErrors.Abort);
                     return;
                 }
 
@@ -433,7 +433,7 @@ namespace MediaAssistant.ViewModels
                 // closes afterwards.
                 var result = await _mediaManagementUseCase.ExportMultipleMediaAsync(SelectedPrinter, selectMedia,
                     InputVendorName, exportPathList);
-                if (result != MediaManagementErrors.Success)
+                if (result != MediaManagementErrors.NoError)
                 {
                     ShowMessage(result);
                 }
@@ -448,7 +448,7 @@ namespace MediaAssistant.ViewModels
             }
             catch (PathTooLongException)
             {
-                ShowMessage(MediaManagementErrors.FileExportFailed);
+                ShowMessage(MediaManagementErrors.ExportError);
             }
             finally
             {
@@ -465,7 +465,7 @@ namespace MediaAssistant.ViewModels
         /// </summary>
         public RelayCommand ShowEmxInformationCommand
         {
-            get => showEmxInformationCommand ?? (showEmxInformationCommand = new RelayCommand(ShowEmxInformation, null));
+            get => showEmxInformationCommand ?? (showEmxInformationCommand = new RelayCommand(ShowEmxInformation, () => SelectedMedia != null));
         }
 
         /// <summary>
@@ -480,7 +480,7 @@ namespace MediaAssistant.ViewModels
             // A null path means neither the current-locale file nor the en file exists.
             if (string.IsNullOrEmpty(infoPath))
             {
-                ShowMessage(MediaManagementErrors.FileImportFailed);
+                ShowMessage(MediaManagementErrors.ImportError);
                 return;
             }
 
@@ -554,7 +554,7 @@ namespace MediaAssistant.ViewModels
 
                 var result = await _mediaManagementUseCase.RemoveAllMediaAsync(SelectedPrinter);
 
-                if (result == MediaManagementErrors.Success)
+                if (result == MediaManagementErrors.NoError)
                 {
                     // 削除したリストを更新
                     await RefreshMediaList();
@@ -581,11 +581,11 @@ namespace MediaAssistant.ViewModels
         private async Task<MediaManagementErrors> RefreshMediaList(bool shouldSyncMedia = false, bool forceSync = false)
         {
             // shouldSyncMedia runs the sync after the list is loaded, so the records shown are
-            // those listed before the sync. The sync's result is not examined, so Success is
+            // those listed before the sync. The sync's result is not examined, so NoError is
             // returned once listing succeeds.
             var result = await _mediaManagementUseCase.EnumExportableMediaAsync(SelectedPrinter);
 
-            if (result.Error != MediaManagementErrors.Success)
+            if (result.Error != MediaManagementErrors.NoError)
             {
                 // On a listing error the grid is given an empty collection, so records from an
                 // earlier printer are not left on screen.
@@ -600,7 +600,7 @@ namespace MediaAssistant.ViewModels
                 await _mediaManagementUseCase.SyncMediaAsync(SelectedPrinter, forceSync);
             }
 
-            return MediaManagementErrors.Success;
+            return MediaManagementErrors.NoError;
         }
 
 
@@ -612,25 +612,24 @@ namespace MediaAssistant.ViewModels
         private void ShowMessage(MediaManagementErrors result, object param = null)
         {
             _logger.Info($"ShowMessage: {result}");
-            // Maps each error to a message box owned by Win. Success and FileExportNoFiles show
-            // nothing, GameTileToolFailed is only logged, and any value not listed throws.
+            // Maps each error to a message box owned by Win. NoError and Abort show
+            // nothing, MediaSyncError is only logged, and any value not listed throws.
             switch (result)
             {
-                case MediaManagementErrors.Success:
+                case MediaManagementErrors.NoError:
                     break;
-                case MediaManagementErrors.OptionNetUnavailable:
+                case MediaManagementErrors.NetworkError:
                     MessageBox.Show(Win, Resources.Str_Message_Common_ErrorNetConnection, Resources.Str_Common_App_Name);
                     break;
-                case MediaManagementErrors.PrinterUnavailable:
-                case MediaManagementErrors.PrinterUnaccessible:
+                case MediaManagementErrors.PrinterConnectionError:
                     MessageBox.Show(Win, Resources.Str_Message_Common_ErrorPrinterConnection,
                         Resources.Str_Common_App_Name);
                     break;
-                case MediaManagementErrors.ModuleLoadingFailed:
+                case MediaManagementErrors.ApplicationConfigurationError:
                     MessageBox.Show(Win, Resources.Str_Message_Common_ErrorLoadModule,
                         Resources.Str_Common_App_Name);
                     break;
-                case MediaManagementErrors.MediaManagementInsufficientCapacity:
+                case MediaManagementErrors.InsufficientBankError:
                     MessageBox.Show(Win, Resources.Str_Message_MediaManagement_ErrorNotSufficientMediaBank2,
                         Resources.Str_Common_App_Name);
                     break;
@@ -642,32 +641,33 @@ namespace MediaAssistant.ViewModels
                     string dispStr = tmpStr.Replace(PlaceHolderMediaName, mediaName);
                     MessageBox.Show(Win, dispStr, Resources.Str_Common_App_Name);
                     break;
-                case MediaManagementErrors.MediaInvalidFormat:
+                case MediaManagementErrors.InvalidMediaFormat:
                     MessageBox.Show(Win, Resources.Str_Message_MediaManagement_ErrorInvalidMediaFormat,
                         Resources.Str_Common_App_Name);
                     break;
-                case MediaManagementErrors.MediaNotSupported:
+                case MediaManagementErrors.NotSupportedMedia:
                     MessageBox.Show(Win, Resources.Str_Message_MediaManagement_ErrorNotSupportedMedia,
                         Resources.Str_Common_App_Name);
                     break;
-                case MediaManagementErrors.MediaRegisterError:
+                case MediaManagementErrors.EmxAccessError:
                     MessageBox.Show(Win, Resources.Str_Message_MediaManagement_WarningCannotRegisterMedia,
                         Resources.Str_Common_App_Name);
                     break;
-                case MediaManagementErrors.FileExportNoFiles:
+                case MediaManagementErrors.Abort:
                     break;
-                case MediaManagementErrors.FileImportFailed:
+                case MediaManagementErrors.ImportError:
                     MessageBox.Show(Win, Resources.Str_Message_Common_ErrorFileImport,
                         Resources.Str_Common_App_Name);
                     break;
-                case MediaManagementErrors.FileExportFailed:
+                case MediaManagementErrors.NotFoundEMXID:
+                case MediaManagementErrors.ExportError:
                     MessageBox.Show(Win, Resources.Str_Message_Common_ErrorFileExport,
                         Resources.Str_Common_App_Name);
                     break;
-                case MediaManagementErrors.GameTileToolFailed:
+                case MediaManagementErrors.MediaSyncError:
                     _logger.Error("Failed to run ConvertTool.");
                     break;
-                case MediaManagementErrors.FileNonexist:
+                case MediaManagementErrors.MediaUnmatch:
                     MessageBox.Show(Win, Resources.Str_Message_MediaManagement_ErrorImportMediaUnmatch,
                         Resources.Str_Common_App_Name);
                     break;

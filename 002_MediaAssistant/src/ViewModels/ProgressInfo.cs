@@ -6,11 +6,11 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using MediaAssistant.Properties;
+using MediaAssistant.Printers.Properties;
 
 namespace MediaAssistant.ViewModels
 {
-    using Common;
+    using MediaAssistant.Printers.Common;
 
     public class ProgressInfo : BindableBase
     {

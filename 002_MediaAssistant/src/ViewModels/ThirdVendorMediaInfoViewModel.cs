@@ -1,10 +1,9 @@
-using MediaAssistant.Common;
+using MediaAssistant.Printers.Common;
 using MediaAssistant.Core.Entities;
 using MediaAssistant.Core.Services;
 using MediaAssistant.Core.UseCases.MediaInfoSearch;
-using MediaAssistant.Properties;
+using MediaAssistant.Printers.Properties;
 using MediaAssistant.Services.InformationMessageService;
-using MediaAssistant.ViewModels.Base;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -54,7 +53,7 @@ namespace MediaAssistant.ViewModels
         /// </summary>
         public override void SetInitialPrinter(IEmxPrinter selectPrinter, bool isPrinterOnline)
         {
-            _logger.Info();
+            _logger.Info("SetInitialPrinter");
 
             base.SetInitialPrinter(selectPrinter, isPrinterOnline);
             // When the printer is offline, no search is run. The message is shown only when this
@@ -184,7 +183,7 @@ namespace MediaAssistant.ViewModels
         /// </summary>
         private async void OnCurrentPageChanged()
         {
-            _logger.Info();
+            _logger.Info("OnCurrentPageChanged");
 
             IsWorking = true;
 
@@ -196,7 +195,7 @@ namespace MediaAssistant.ViewModels
 
                     break;
 
-                case MediaInfoSearchErrors.PrinterOffline:
+                case MediaInfoSearchErrors.PrinterConnectionError:
 
                     _showMessageService.Show(Resources.Str_Message_Common_ErrorPrinterConnection, Resources.Str_Common_App_Name);
 
@@ -225,7 +224,7 @@ namespace MediaAssistant.ViewModels
 
         protected override async void OnSelectedPrinterChanged() //SelectedPrinter が変更されたときに呼び出される
         {
-            _logger.Info();
+            _logger.Info("OnSelectedPrinterChanged");
 
             // The base handler runs first so SelectedPrinter is updated before the lists and the
             // search use it.
@@ -249,13 +248,13 @@ namespace MediaAssistant.ViewModels
 
         private async void Search()
         {
-            _logger.Info();            
+            _logger.Info("Search");            
             await SearchCore(true);
         }
 
         private async Task SearchCore(bool showMessage = true)
         {
-            _logger.Info();
+            _logger.Info("SearchCore");
 
             try
             {
@@ -293,7 +292,7 @@ namespace MediaAssistant.ViewModels
 
                             break;
 
-                        case MediaInfoSearchErrors.PrinterOffline:
+                        case MediaInfoSearchErrors.PrinterConnectionError:
 
                             _showMessageService.Show(Resources.Str_Message_Common_ErrorPrinterConnection, Resources.Str_Common_App_Name);
 
@@ -310,7 +309,7 @@ namespace MediaAssistant.ViewModels
         private async Task<MediaInfoSearchErrors> SearchCurrentPage()
         {
             MediaInfoSearchErrors result =
-                await _mediaInfoSearchUseCase.SearchAll(SelectedPrinter, RegionTypes.USAandForeign, SelectedVendor.Key, SelectedMediaType.Key, SelectedMediaGroup.Key, SelectedPrinter.QueryParam);
+                await _mediaInfoSearchUseCase.Search(SelectedPrinter, RegionTypes.Global, SelectedVendor.Key, SelectedMediaType.Key, SelectedMediaGroup.Key, SelectedPrinter.QueryParam, RecordsPerPage, (CurrentPage - 1) * RecordsPerPage);
             
             int totalPage = Math.Max(_mediaInfoSearchUseCase.TotalPages, 1); //ページネーションの最大数
 
@@ -345,7 +344,7 @@ namespace MediaAssistant.ViewModels
 
         private void OpenMediaVendorWebSite()
         {
-            _logger.Info();
+            _logger.Info("OpenMediaVendorWebSite");
 
             bool? result = _showConfirmService.Show(Resources.Str_Message_RecommendMediaDownload_ConfirmOpenMediaVendorWebSite, Resources.Str_Common_App_Name);
             // The site opens only on an explicit "yes". A closed dialog returns a result other
@@ -375,7 +374,7 @@ namespace MediaAssistant.ViewModels
         /// </summary>
         private void ShowEmxInformation(SearchRecord record) //ダイアログ表示
         {
-            _logger.Info();
+            _logger.Info("ShowEmxInformation");
             _informationMessageService.ShowDialog(record.Information, Resources.Str_InformationDialog_Title, false, null);
         }
 
@@ -385,20 +384,20 @@ namespace MediaAssistant.ViewModels
 
         private void OpenMediaSettingGuide()
         {
-            _logger.Info();
+            _logger.Info("OpenMediaSettingGuide");
             Process.Start(MediaSettingGuideUrl);
         }
 
         // サードベンダーメディア情報取得処理のクラスを初期化する
         public async Task<bool> InitializeAsync()
         {
-            _logger.Info();
+            _logger.Info("InitializeAsync");
 
             // These default lists are set before the support check, so the combo boxes always hold
             // one "All" entry, even for unsupported printers or on network failure.
             MediaVendorList = new ObservableCollection<KeyValuePair<int?, string>>
             {
-                new KeyValuePair<int?, string>(0, Resources.Str_MainWindow_ComboBox_All)
+                new KeyValuePair<int?, string>(null, Resources.Str_MainWindow_ComboBox_All)
             };
 
             SelectedVendor = MediaVendorList.FirstOrDefault();
@@ -426,7 +425,7 @@ namespace MediaAssistant.ViewModels
                 //メディア製造元リスト
                 ObservableCollection<KeyValuePair<int?, string>> source = new ObservableCollection<KeyValuePair<int?, string>>(keys.MediaVendors.Select(o => new KeyValuePair<int?, string>(o.ID, o.Name)));
                 // The "All" entry with a null key is put in front of the list, so the default
-                // selection passes no vendor filter to SearchAll.
+                // selection passes no vendor filter to Search.
                 source.Insert(0, new KeyValuePair<int?, string>(null, Resources.Str_MainWindow_ComboBox_All));
                 MediaVendorList = source;
                 SelectedVendor = MediaVendorList.FirstOrDefault();

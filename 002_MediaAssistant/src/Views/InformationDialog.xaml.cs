@@ -9,6 +9,7 @@ using System.Windows.Controls;
 
 namespace MediaAssistant.Views
 {
+    using Properties = MediaAssistant.Printers.Properties;
     /// <summary>
     /// Interaction logic for InformationDialog.xaml
     /// </summary>
@@ -18,7 +19,7 @@ namespace MediaAssistant.Views
         {
             InitializeComponent();
         }
-        public string Information { private get; set; }
+        public string Information { get; set; }
         public bool ShowCancelButton { private get; set; }
         public Visibility CancelButtonVisibility
         {
@@ -28,7 +29,7 @@ namespace MediaAssistant.Views
             }
         }
 
-        public string OkButtonText { private get; set; } = Properties.Resources.Str_Common_Button_Ok;
+        public string OkButtonText { get; set; } = Properties.Resources.Str_Common_Button_Ok;
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {

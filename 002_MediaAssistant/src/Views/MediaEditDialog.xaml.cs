@@ -1,5 +1,4 @@
 using MediaAssistant.Core.Entities;
-using MediaAssistant.Core.Interfaces;
 using MediaAssistant.Printers;
 using MediaAssistant.Properties;
 using System;
@@ -12,6 +11,7 @@ using System.Windows.Controls.Primitives;
 
 namespace MediaAssistant.Views
 {
+    using Properties = MediaAssistant.Printers.Properties;
     /// <summary>
     /// MediaEditDialog.xaml の相互作用ロジック
     /// </summary>

@@ -8,6 +8,7 @@ using System.Windows.Data;
 
 namespace MediaAssistant.Views
 {
+    using Properties = MediaAssistant.Printers.Properties;
     /// <summary>
     /// MediaManagementView.xaml の相互作用ロジック
     /// </summary>
@@ -21,7 +22,7 @@ namespace MediaAssistant.Views
 
     /// <summary>
     /// Shows a MediaType as a grid label. The value must be a boxed MediaType, because null throws
-    /// on unboxing. Any member other than Standard or Clone shows the Other text.
+    /// on unboxing. Any member other than Standard or Cloned shows the Other text.
     /// </summary>
     class MediaTypeDisplayConverter : IValueConverter
     {
@@ -34,7 +35,7 @@ namespace MediaAssistant.Views
                 case MediaType.Standard:
                     result = Properties.Resources.Str_MainWindow_GridValue_TypeStandard;
                     break;
-                case MediaType.Clone:
+                case MediaType.Cloned:
                     result = Properties.Resources.Str_MainWindow_GridValue_TypeClone;
                     break;
                 default:
@@ -54,7 +55,7 @@ namespace MediaAssistant.Views
         }
     }
     /// <summary>
-    /// Shows a RecordStatusType as a grid label. Only Retrieved reads as registered; NotRetrieved
+    /// Shows a RecordStatusType as a grid label. Only Applied reads as registered; NotAcquired
     /// and any other value both fall back to the not-acquired text.
     /// </summary>
     class RecordStatusTypeDisplayConverter : IValueConverter
@@ -65,10 +66,10 @@ namespace MediaAssistant.Views
             string result = string.Empty;
             switch (mediaType)
             {
-                case RecordStatusType.NotRetrieved:
+                case RecordStatusType.NotAcquired:
                     result = Properties.Resources.Str_MainWindow_GridValue_StatusNotAcquired;
                     break;
-                case RecordStatusType.Retrieved:
+                case RecordStatusType.Applied:
                     result = Properties.Resources.Str_MainWindow_GridValue_StatusRegistered;
                     break;
                 default:

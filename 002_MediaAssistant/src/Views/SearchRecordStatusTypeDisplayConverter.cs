@@ -1,8 +1,8 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using MediaAssistant.Core.UseCases.MediaSearch;
-using MediaAssistant.Properties;
+using MediaAssistant.Core.Entities;
+using MediaAssistant.Printers.Properties;
 
 namespace MediaAssistant.Views
 {

@@ -12,6 +12,7 @@ using System.Windows.Data;
 using MediaAssistant.Core.Entities;
 namespace MediaAssistant.Views
 {
+    using Properties = MediaAssistant.Printers.Properties;
     /// <summary>
     /// Interaction logic for ThirdVendorMediaInfoView.xaml
     /// </summary>

@@ -1,6 +1,6 @@
 using System.Windows;
 using MediaAssistant.Views;
-using MediaAssistant.Properties;
+using MediaAssistant.Printers.Properties;
 
 namespace MediaAssistant.Services.InformationMessageService
 {

@@ -1,7 +1,7 @@
 using System.Windows;
 
 using MediaAssistant.Core.UseCases.MediaDownload;
-using MediaAssistant.Properties;
+using MediaAssistant.Printers.Properties;
 using MediaAssistant.Services.ShowMessageBoxService;
 
 namespace MediaAssistant.Services.MediaDownloadDialogService

@@ -3,7 +3,7 @@ using MediaAssistant.Core.UseCases.MediaManagement;
 using MediaAssistant.Printers;
 using MediaAssistant.Core.Entities;
 using MediaAssistant.Services.ShowDialogService;
-using MediaAssistant.Properties;
+using MediaAssistant.Printers.Properties;
 using MediaAssistant.Services.ShowMessageBoxService;
 using MediaAssistant.Services.OpenFileService;
 using MediaAssistant.Core.Services;

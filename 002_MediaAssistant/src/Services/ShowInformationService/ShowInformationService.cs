@@ -4,6 +4,7 @@ using System.Windows;
 
 namespace MediaAssistant.Services.ShowInformationService
 {
+    using Properties = MediaAssistant.Printers.Properties;
     class ShowInformationService : IShowInformationService
     {
         Window _owner;

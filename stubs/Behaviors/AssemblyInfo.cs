@@ -1,0 +1,5 @@
+// Stands in for the XAML namespace mapping of the package Microsoft.Xaml.Behaviors.Wpf (not served here).
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://schemas.microsoft.com/xaml/behaviors", "Microsoft.Xaml.Behaviors")]
+[assembly: XmlnsPrefix("http://schemas.microsoft.com/xaml/behaviors", "i")]
