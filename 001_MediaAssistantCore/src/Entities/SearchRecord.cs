@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 
 namespace MediaAssistant.Core.Entities {
-	public class SearchRecord {
+	public class SearchRecord : INotifyPropertyChanged {
 
 		private bool isMediaChecked;
 

@@ -6,7 +6,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
     /// Record of one local media entry; the status, sort and export properties below are all
     /// derived from RecordStatus, EMXType and IsUnregisteredOnPrinter.
     /// </summary>
-    public class MediaRecord
+    public class MediaRecord : System.ComponentModel.INotifyPropertyChanged
     {
         public uint ID { get; protected set; }
         public int Group { get; protected set; }
