@@ -59,14 +59,8 @@ namespace MediaAssistant.Tests
             Directory.Delete(_dir, true);
         }
 
-        /// <summary>
-        /// The program's Settings.Default. The class is internal, and under Mono naming an internal
-        /// type of the program from here aborts the runtime (it loads the program's assembly
-        /// attributes, whose ThemeInfo needs WPF), so it is reached by reflection.
-        /// </summary>
-        private static ApplicationSettingsBase AppSettings =>
-            (ApplicationSettingsBase)typeof(ContentServerAccessor).Assembly
-                .GetType("MediaAssistant.Properties.Settings").GetProperty("Default").GetValue(null);
+        /// <summary>The program's Settings.Default (its ContentServerUri is pointed at the stand-in).</summary>
+        private static ApplicationSettingsBase AppSettings => MediaAssistant.Properties.Settings.Default;
 
         private static ContentServerAccessor Accessor() => new ContentServerAccessor((string)AppSettings["ContentServerUri"]);
 

@@ -211,6 +211,33 @@ namespace MediaAssistant.Tests
         }
 
         [Fact]
+        public async Task Media_sync_runs_the_drivers_tool_only_after_a_change()
+        {
+            var driverDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "driverstub");
+            var toolLog = Path.Combine(driverDir, "convert.log");
+            Environment.SetEnvironmentVariable("MA_DRIVER_STUB_DIR", driverDir);
+            try
+            {
+                var items = await StartAsync();
+                var a = Printer(items, "Studio A");
+                var id = await CopyToPrinterAsync(a, new ObservableCollection<IEmxPrinter>(items.Select(o => o.Printer)), StdP75);
+                Assert.True(await a.SyncMediaAsync(false));
+                File.Delete(toolLog);
+
+                // Nothing changed since the last sync: the tool is not started.
+                Assert.True(await a.SyncMediaAsync(false));
+                Assert.False(File.Exists(toolLog));
+
+                Assert.Equal(MediaManagementErrors.NoError, await _media.RemoveMediaAsync(a, id, false));
+                Assert.Equal(new[] { "[/P] [Studio A]" }, File.ReadAllLines(toolLog));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MA_DRIVER_STUB_DIR", null);
+            }
+        }
+
+        [Fact]
         public async Task Edit_changes_the_medium_on_the_pc_and_the_printer_for_each_model()
         {
             var items = await StartAsync();
