@@ -156,6 +156,23 @@ namespace MediaAssistant.Tests
         }
 
         [Fact]
+        public async Task Export_window_writes_the_checked_media_to_the_chosen_folder()
+        {
+            var a = Printer(await StartAsync(), "Studio A");
+            var checkedMedia = (await _media.EnumExportableMediaAsync(a)).Value.Where(o => o.ID == StdP75 || o.ID == StdP75B).ToList();
+            checkedMedia.ForEach(o => o.IsMediaChecked = true);
+            _files.Chosen = Path.Combine(_dir, "folder-choice");
+
+            var paths = _media.MakeExportPathList(a, checkedMedia, "Vendor");
+            Assert.Empty(_media.CheckFileExist(paths));
+            Assert.Equal(MediaManagementErrors.NoError, await _media.ExportMultipleMediaAsync(a, checkedMedia, "Vendor", paths));
+
+            Assert.Equal(new[] { StdP75B, StdP75 }, paths.Skip(1).Select(name => a.GetEmxID(Path.Combine(_dir, name))));
+            Assert.All(checkedMedia, o => Assert.False(o.IsMediaChecked));
+            Assert.Equal(paths.Skip(1), _media.CheckFileExist(paths));
+        }
+
+        [Fact]
         public async Task Copy_makes_a_new_medium_on_the_pc()
         {
             var a = Printer(await StartAsync(), "Studio A");
