@@ -27,9 +27,8 @@ namespace MediaAssistant.Tests
     /// the content server stand-in (stubs/ContentServer), started here on a free loopback port with
     /// the program's Settings.Default.ContentServerUri pointed at it.
     /// The printer is a fake: under Mono the real one cannot import (EmxPrinter's import method
-    /// names MessageBox, so WPF is loaded), and it answers "unknown error" instead of "not found"
-    /// for media that is not on it, which the search takes for a lost connection. What it is given
-    /// is checked with the real printer class's file readers.
+    /// names MessageBox, so WPF is loaded). What it is given is checked with the real printer
+    /// class's file readers.
     /// </summary>
     public class ContentServerJobsTests : IDisposable
     {
