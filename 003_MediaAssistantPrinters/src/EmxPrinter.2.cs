@@ -476,7 +476,7 @@ namespace MediaAssistant.Printers
         case EMX_TYPE.EMYv2:
           return MediaType.Cloned;
       }
-      // Every type not listed here, including the vendor and sales types, is treated as System.
+      // Every type not listed here, including the vendor and sales types, is treated as Other.
       return MediaType.Other;
     }
     /// <summary>
@@ -487,7 +487,7 @@ namespace MediaAssistant.Printers
       MediaType result = GetMediaType(emxId);
 
       // A genuine medium found in the user bank is one that has been edited, so it is shown as
-      // System and not as Standard.
+      // Other and not as Standard.
       if (result == MediaType.Standard && isUserBank) result = MediaType.Other;
 
       return result;

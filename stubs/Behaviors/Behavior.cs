@@ -10,13 +10,7 @@ namespace Microsoft.Xaml.Behaviors
     /// </summary>
     public abstract class Behavior : Animatable
     {
-        private readonly Type associatedType;
         private DependencyObject associatedObject;
-
-        internal Behavior(Type associatedType)
-        {
-            this.associatedType = associatedType;
-        }
 
         protected DependencyObject AssociatedObject => associatedObject;
 
@@ -25,14 +19,6 @@ namespace Microsoft.Xaml.Behaviors
             if (dependencyObject == associatedObject)
             {
                 return;
-            }
-            if (associatedObject != null)
-            {
-                throw new InvalidOperationException("The behavior is already attached to another object.");
-            }
-            if (dependencyObject != null && !associatedType.IsInstanceOfType(dependencyObject))
-            {
-                throw new InvalidOperationException($"The behavior needs an object of type {associatedType}.");
             }
             associatedObject = dependencyObject;
             OnAttached();
@@ -63,10 +49,6 @@ namespace Microsoft.Xaml.Behaviors
     /// </summary>
     public abstract class Behavior<T> : Behavior where T : DependencyObject
     {
-        protected Behavior() : base(typeof(T))
-        {
-        }
-
         protected new T AssociatedObject => (T)base.AssociatedObject;
     }
 }

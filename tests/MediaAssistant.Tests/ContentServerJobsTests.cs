@@ -82,26 +82,27 @@ namespace MediaAssistant.Tests
             return port;
         }
 
-        private async Task<MediaSearchUseCase> SearchAsync(int? vendor, int? type, int? group)
+        /// <summary>The download tab's call: one page of 20 records from the given offset.</summary>
+        private async Task<MediaSearchUseCase> SearchAsync(int? vendor, int? type, int? group, int offset = 0)
         {
             var useCase = new MediaSearchUseCase(Accessor());
             Assert.Equal(MediaSearchErrors.NoError, await useCase.InitializeAsync(new[] { _printer.QueryParam }));
-            Assert.Equal(MediaSearchErrors.NoError, await useCase.SearchAll(_printer, RegionTypes.Global, vendor, type, group, new[] { _printer.QueryParam }));
+            Assert.Equal(MediaSearchErrors.NoError, await useCase.Search(_printer, RegionTypes.Global, vendor, type, group, new[] { _printer.QueryParam }, 20, offset));
             return useCase;
         }
 
         [Fact]
-        public async Task Download_tab_gets_the_keys_and_searches_all_pages_with_filters()
+        public async Task Download_tab_gets_the_keys_and_searches_a_later_page_with_filters()
         {
             // The maker's photo paper on rolls: 130 records (Vendor B's 6 of the same kind left
-            // out), fetched as two pages of 100.
-            var search = await SearchAsync(9, 1, 1);
+            // out); the seventh page of 20 holds the last 10.
+            var search = await SearchAsync(9, 1, 1, 120);
 
             Assert.Contains(search.Keys.MediaVendors, k => k.ID == 9 && k.Name == "Printer maker");
             Assert.Contains(search.Keys.MediaGroup, k => k.ID == 1 && k.Name == "Roll");
+            Assert.Equal(130, search.TotalPages);
             var results = search.Results.ToList();
-            Assert.Equal(130, results.Count);
-            Assert.Equal(130, results.Select(r => r.MediaName).Distinct().Count());
+            Assert.Equal(Enumerable.Range(121, 10).Select(n => "Photo Gloss " + n), results.Select(r => r.MediaName));
             Assert.All(results, r => Assert.Equal("Printer maker", r.Vendor));
             Assert.All(results, r => Assert.Equal("Photo Paper", r.MediaType));
             Assert.All(results, r => Assert.Equal(SearchRecordStatusType.NotAcquired, r.Status));

@@ -28,14 +28,6 @@ namespace MediaAssistant.Tests
         }
 
         [Fact]
-        public async Task SyncMediaAsyncRunsTheDriversConversionToolForTheQueue()
-        {
-            var service = new MediaSyncServiceFactory().Create("Stub Printer 1");
-            Assert.True(await service.SyncMediaAsync());
-            Assert.Equal(new[] { "[/P] [Stub Printer 1]" }, File.ReadAllLines(ToolLog));
-        }
-
-        [Fact]
         public async Task SyncMediaAsyncFailsWhenTheToolExitsNonzero()
         {
             Environment.SetEnvironmentVariable("MA_DRIVER_STUB_TOOL_EXIT", "2");

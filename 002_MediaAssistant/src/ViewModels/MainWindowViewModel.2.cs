@@ -323,8 +323,8 @@ namespace MediaAssistant.ViewModels
 					logger.Error("Failed to run ConvertTool.");
 					break;
 				case PrinterEnumerationErrors.Unknown:
-				// Unknown and any value not listed here throw; only the known codes below
-				// pass silently.
+				// Unknown and any value not listed here throw; only NoError below
+				// passes silently.
 				default:
 					throw new Exception();
 				case PrinterEnumerationErrors.NoError:

@@ -465,7 +465,7 @@ namespace MediaAssistant.ViewModels
         /// </summary>
         public RelayCommand ShowEmxInformationCommand
         {
-            get => showEmxInformationCommand ?? (showEmxInformationCommand = new RelayCommand(ShowEmxInformation, () => SelectedMedia != null));
+            get => showEmxInformationCommand ?? (showEmxInformationCommand = new RelayCommand(ShowEmxInformation, null));
         }
 
         /// <summary>

@@ -418,7 +418,7 @@ namespace MediaAssistant.Printers.P205
             if (printer is EmxPrinterP205 p205)
             {
                 HasPSUnit = await p205.HasPSUnitAsync();
-                // The target profile is set to PS whatever the query returns.
+                // The target profile is set to CMYK whatever the query returns.
                 TargetProfile = ProfileTypes.CMYK;
             }
         }

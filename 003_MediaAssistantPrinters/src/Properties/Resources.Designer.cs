@@ -2522,15 +2522,6 @@ namespace MediaAssistant.Printers.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to download the following media profiles..
-        /// </summary>
-        public static string Str_Message_MediaDownload_ErrorDownloadMedia {
-            get {
-                return ResourceManager.GetString("Str_Message_MediaDownload_ErrorDownloadMedia", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to More than one checked media profile has the same name. Check only one of each and try again.
         ///{{MediaFile}}.
         /// </summary>
