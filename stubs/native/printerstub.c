@@ -36,6 +36,8 @@
  *   media|<id>|<EP_MediaType of a standard medium, e.g. 10001>|<blob size in bytes>|<name>
  *   workdir|<folder for the PC-side media files>   (optional; default: <config folder>/emx;
  *                                                   GetMMSWorkingPath reports it)
+ * The working folder also keeps the library's settings file setting.plist (an empty plist root,
+ * written when it is missing), where the export window stores the last vendor name.
  * A media line adds a standard medium to the printer of the nearest printer line above it. Its
  * blob is zero-filled except for the header fields named above. Each standard medium is also put
  * into the EMX store (type Genuine, with an RGB, a CMYK and a CMYK2RGB profile of PMI 1), as if the
@@ -363,6 +365,12 @@ static int reload(void)
 	}
 	fclose(f);
 	mkdir(workdir, 0777);
+	char plist[260];
+	snprintf(plist, sizeof plist, "%s/setting.plist", workdir);
+	if (access(plist, F_OK) != 0 && (f = fopen(plist, "w"))) {
+		fputs("<plist />\n", f);
+		fclose(f);
+	}
 	for (int i = 0; i < nemx; i++) save_file(&emx[i]);
 	return nprn;
 }
@@ -380,8 +388,8 @@ API int PrinterStub_Reset(void)
 /* printer for a handle (index + 1) */
 static printer_t *by_handle(int h) { return (h >= 1 && h <= nprn) ? &prn[h - 1] : NULL; }
 
-/* printer whose queue name starts the given bytes; the callers pass names without a terminator,
- * so the longest queue name that matches wins */
+/* printer whose queue name starts the given bytes; where several match, the longest queue name
+ * wins */
 static printer_t *by_name(const unsigned char *name)
 {
 	printer_t *best = NULL;

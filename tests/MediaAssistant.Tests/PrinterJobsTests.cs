@@ -59,9 +59,10 @@ namespace MediaAssistant.Tests
                 Media(StdP205, 10011, typeof(MechaParamP205), "Canvas"),
                 "printer|Switched Off|SC-P900 Series|H000000008|0",
                 Media(StdP900, 10003, typeof(MechaParamP900), "Luster Paper"),
+                "printer|Office Plotter|SC-T5400 Series|Q000000009|1",
             });
             Environment.SetEnvironmentVariable("MA_PRINTER_STUB_CONFIG", config);
-            Assert.Equal(8, PrinterStub_Reset());
+            Assert.Equal(9, PrinterStub_Reset());
             EmxPrinter.Initialize(new PrinterInterface(), new MediaSyncServiceFactory(), ActionMode.Normal);
             _media = new MediaManagementUseCase(new MediaDownloadUseCase(null), null, _files, _files, _dialogs);
         }
@@ -106,6 +107,7 @@ namespace MediaAssistant.Tests
         {
             var items = await StartAsync();
 
+            // The SC-T5400 queue is of a series that no printer class supports: it is left out.
             Assert.Equal(8, items.Count);
             var a = Printer(items, "Studio A");
             Assert.IsType<EmxPrinterP75>(a);

@@ -309,6 +309,11 @@ namespace MediaAssistant.ViewModels
         private async void ShowExportView()
         {
             _logger.Info("ShowExportView");
+            // The view is created first: it sets the view model's Win, which messages while loading use.
+            var exportView = new MediaExportView(_exportViewModel)
+            {
+                Owner = Application.Current?.MainWindow
+            };
             if (_exportViewModel.SelectedPrinter != SelectedPrinter)
             {
                 // The export view model loads its list when its printer changes.
@@ -318,10 +323,6 @@ namespace MediaAssistant.ViewModels
             {
                 await _exportViewModel.RefreshMediaList();
             }
-            var exportView = new MediaExportView(_exportViewModel)
-            {
-                Owner = Application.Current?.MainWindow
-            };
             exportView.ShowDialog();
 
             await RunAsync(() => RefreshMediaList(true, false));

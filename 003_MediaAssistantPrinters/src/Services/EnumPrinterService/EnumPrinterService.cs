@@ -29,7 +29,7 @@ namespace MediaAssistant.Printers.Services.EnumPrinterService
                         serial_list.Where(serial => serial.name.SequenceEqual(device.name)).Any() ?
                         System.Text.Encoding.UTF8.Decode(serial_list.Where(serial => serial.name.SequenceEqual(device.name)).First().serial) : "0000000000"),
                     device.is_online))
-                    .Where(device => device is not null).ToArray();
+                    .Where(device => device.Printer is not null).ToArray();
             }
 
             // In DriverOnly mode no serial list is read, and every device is reported online
@@ -39,7 +39,7 @@ namespace MediaAssistant.Printers.Services.EnumPrinterService
                 (EmxPrinter.Create(
                     System.Text.Encoding.UTF8.Decode(device.name),
                     System.Text.Encoding.UTF8.Decode(device.series), "0000000000"), true))
-                    .Where(device => device is not null).ToArray();
+                    .Where(device => device.Printer is not null).ToArray();
         }
 
         public async Task<IEnumerable<EnumPrinterItem>> EnumPrinterAsync()
@@ -57,7 +57,7 @@ namespace MediaAssistant.Printers.Services.EnumPrinterService
                         serial_list.Where(serial => serial.name.SequenceEqual(device.name)).Any() ?
                         System.Text.Encoding.UTF8.Decode(serial_list.Where(serial => serial.name.SequenceEqual(device.name)).First().serial) : "0000000000"),
                     device.is_online))
-                    .Where(device => device is not null).ToArray();
+                    .Where(device => device.Printer is not null).ToArray();
             }
 
             // Same result as the blocking path, with the device list read asynchronously.
@@ -67,7 +67,7 @@ namespace MediaAssistant.Printers.Services.EnumPrinterService
                 (EmxPrinter.Create(
                     System.Text.Encoding.UTF8.Decode(device.name),
                     System.Text.Encoding.UTF8.Decode(device.series), "0000000000"), true))
-                    .Where(device => device is not null).ToArray();
+                    .Where(device => device.Printer is not null).ToArray();
         }
     }
 }
