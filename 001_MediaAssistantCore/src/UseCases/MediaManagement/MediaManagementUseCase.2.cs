@@ -170,9 +170,12 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             {
                 var paramItem = removeMediaList.Peek();
                 // Passing false for showDialog stops each item from asking again after the single
-                // confirmation above. Each result overwrites errCode, so only the last item's
-                // outcome is returned.
-                errCode = await RemoveMediaAsync(printer, paramItem.ID, true, false);
+                // confirmation above. The first failure is kept, so a later success does not hide it.
+                var removeResult = await RemoveMediaAsync(printer, paramItem.ID, true, false);
+                if (errCode == MediaManagementErrors.NoError)
+                {
+                    errCode = removeResult;
+                }
                 removeMediaList.Pop();
             }
 
@@ -231,7 +234,11 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                 return MediaManagementErrors.MediaUnmatch;
             }
 
-            var ret = await printer.ImportOnlyEmxMediaAsync(new FileStream(selectedFile, FileMode.Open, FileAccess.Read));
+            EmxPrinterError ret;
+            using (var selectedStream = new FileStream(selectedFile, FileMode.Open, FileAccess.Read))
+            {
+                ret = await printer.ImportOnlyEmxMediaAsync(selectedStream);
+            }
             if (ret != EmxPrinterError.NoError)
             {
                 return MediaManagementErrors.PrinterConnectionError;
@@ -551,9 +558,9 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                 return Result.New(MediaManagementErrors.Abort);
             }
 
+            var files = new Dictionary<string, string>();
             try
             {
-                var files = new Dictionary<string, string>();
                 foreach (string path in selectedFiles)
                 {
                     // Each selection is copied to a uniquely named temp file so that the reads
@@ -625,7 +632,8 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                                                     return Result.New(MediaManagementErrors.MediaUnmatch);
                                                 }
 
-                                                var registerResult = await printer.ImportOnlyEmxMediaAsync(new FileStream(epmlPath, FileMode.Open, FileAccess.Read));
+                                                using var epmlStream = new FileStream(epmlPath, FileMode.Open, FileAccess.Read);
+                                                var registerResult = await printer.ImportOnlyEmxMediaAsync(epmlStream);
                                                 if (registerResult != EmxPrinterError.NoError)
                                                 {
                                                     ret = registerResult;
@@ -701,6 +709,17 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             {
                 return Result.New(MediaManagementErrors.ImportError);
             }
+            finally
+            {
+                foreach (var tmpPath in files.Values)
+                {
+                    try
+                    {
+                        File.Delete(tmpPath);
+                    }
+                    catch { }
+                }
+            }
             var syncresult = await printer.SyncMediaAsync(true);
             // The returned ID is read from the first selected file, not from the temp copies.
             return Result.New(syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError, (uint?)printer.GetEmxID(selectedFiles[0]));
@@ -766,14 +785,15 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                                     return MediaManagementErrors.MediaUnmatch;
                                 }
 
-                                var registerResult = await printer.ImportOnlyEmxMediaAsync(new FileStream(epmlPath, FileMode.Open, FileAccess.Read));
+                                using var epmlStream = new FileStream(epmlPath, FileMode.Open, FileAccess.Read);
+                                var registerResult = await printer.ImportOnlyEmxMediaAsync(epmlStream);
                                 if (registerResult != EmxPrinterError.NoError)
                                 {
                                     ret = registerResult;
                                 }
                             }
                             //複写されたメディアのインポートで複写元メディアが見つからない場合は上書きインポートだけ行う
-                            if (!printer.CheckOriginalTypeTag(tmpsrc))
+                            if (ret == EmxPrinterError.NoError && !printer.CheckOriginalTypeTag(tmpsrc))
                             {
                                 ret = await printer.ImportOnlyAsync(stream, printers, isForceImport);
                             }
@@ -815,6 +835,14 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             catch (Exception)
             {
                 return MediaManagementErrors.ImportError;
+            }
+            finally
+            {
+                try
+                {
+                    File.Delete(tmpsrc);
+                }
+                catch { }
             }
             var syncresult = await printer.SyncMediaAsync(true);
             return (syncresult ? MediaManagementErrors.NoError : MediaManagementErrors.MediaSyncError);
