@@ -169,9 +169,12 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                 while (removeMediaList.Count > 0)
                 {
                     var removeMedia = removeMediaList.Peek();
-                    couldRemove = await RemoveMediaAsync(printer, removeMedia.ID, true, false);
-                    // couldRemove is overwritten on every pass, so the result reflects only the
-                    // last removal processed, which is the first item of the input.
+                    var removeResult = await RemoveMediaAsync(printer, removeMedia.ID, true, false);
+                    // The first failure is kept, so a later success does not hide it.
+                    if (couldRemove == MediaManagementErrors.NoError)
+                    {
+                        couldRemove = removeResult;
+                    }
                     removeMediaList.Pop();
                 }
             }        
@@ -241,9 +244,12 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
 
             // The file is opened read-only and handed straight to the printer import; any
             // non-success code becomes PrinterConnectionError.
-            if (await printer.ImportOnlyEmxMediaAsync(new FileStream(emxFilePath, FileMode.Open, FileAccess.Read), null, true, true, 0, false) != EmxPrinterError.NoError )
+            using (var emxStream = new FileStream(emxFilePath, FileMode.Open, FileAccess.Read))
             {
-                return MediaManagementErrors.PrinterConnectionError;
+                if (await printer.ImportOnlyEmxMediaAsync(emxStream, null, true, true, 0, false) != EmxPrinterError.NoError )
+                {
+                    return MediaManagementErrors.PrinterConnectionError;
+                }
             }
 
             // After a successful import the forced sync decides between NoError and
@@ -600,6 +606,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             // Files are processed grouped by extension, in the default string ordering of the
             // extension, not in the order they were picked.
             string[] sortFilesPath = filePaths.OrderBy(file => Path.GetExtension(file)).ToArray();
+            bool importCompleted = false;
 
             try
             {
@@ -733,7 +740,10 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                                             // The base file is imported first, and the original
                                             // file is imported again through the same stream only
                                             // when that succeeds.
-                                            ret = await printer.ImportOnlyEmxMediaAsync(new FileStream(emxFilePath, FileMode.Open, FileAccess.Read), null, true, true, 0, false);
+                                            using (var baseStream = new FileStream(emxFilePath, FileMode.Open, FileAccess.Read))
+                                            {
+                                                ret = await printer.ImportOnlyEmxMediaAsync(baseStream, null, true, true, 0, false);
+                                            }
                                             if (ret == EmxPrinterError.NoError)
                                             {
                                                 ret = await printer.ImportOnlyEmxMediaAsync(stream, printers, isForceImport, false, 0, false);
@@ -763,14 +773,17 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                                         return Result.New(MediaManagementErrors.MediaUnmatch);
                                     }
 
-                                    ret = await printer.ImportOnlyEmxMediaAsync(new FileStream(emxFilePath, FileMode.Open, FileAccess.Read), null, true, true, 0, false);
+                                    using (var baseStream = new FileStream(emxFilePath, FileMode.Open, FileAccess.Read))
+                                    {
+                                        ret = await printer.ImportOnlyEmxMediaAsync(baseStream, null, true, true, 0, false);
+                                    }
                                 }
                             }
                         }
                     }
                     // The first file with a result other than NoError or Abort ends the method.
-                    // Returning from inside the loop skips the sync and the deletion of temp
-                    // copies below.
+                    // Returning from inside the loop skips the sync; the temp copies are then
+                    // deleted by the finally block.
                     switch (ret)
                     {
                         case EmxPrinterError.NotSupportedMedia:
@@ -796,12 +809,30 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                             break;
                     }
                 }
+                importCompleted = true;
             }
             catch (Exception)
             {
                 // Any exception, including a failed temp copy or a duplicate path, becomes
-                // ImportError, with no sync and no cleanup.
+                // ImportError, with no sync.
                 return Result.New(MediaManagementErrors.ImportError);
+            }
+            finally
+            {
+                if (!importCompleted)
+                {
+                    foreach (var tempPath in selectedFilesDic.Values)
+                    {
+                        try
+                        {
+                            File.Delete(tempPath);
+                        }
+                        catch
+                        {
+                            // 失敗してたら残るだけなので
+                        }
+                    }
+                }
             }
 
             // A single forced sync covers every file imported in the run.
@@ -874,8 +905,8 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
 
                 using (var stream = _openFileService.Read(emxfile))
                 {
-                    // Returning here, or at any of the aborts below, leaves the using block early,
-                    // so the temp-file deletion further down is not reached.
+                    // Returning here, or at any of the aborts below, leaves the using block early;
+                    // the temp file is then deleted by the finally block.
                     if (printer.GetEmxID(emxfile) != mediaID)
                     {
                         return MediaManagementErrors.MediaUnmatch;
@@ -917,7 +948,11 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
 
                             // Only a failed base import is recorded in ret; a successful one
                             // leaves ret at NoError.
-                            var editEmx = await printer.ImportOnlyEmxMediaAsync(new FileStream(edFilePath, FileMode.Open, FileAccess.Read), null, true, true, 0, false);
+                            EmxPrinterError editEmx;
+                            using (var baseStream = new FileStream(edFilePath, FileMode.Open, FileAccess.Read))
+                            {
+                                editEmx = await printer.ImportOnlyEmxMediaAsync(baseStream, null, true, true, 0, false);
+                            }
                             if (editEmx != EmxPrinterError.NoError)
                             {
                                 ret = editEmx;
@@ -976,6 +1011,17 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             catch(Exception)
             {
                 return MediaManagementErrors.ImportError;
+            }
+            finally
+            {
+                try
+                {
+                    File.Delete(emxfile);
+                }
+                catch
+                {
+                    // 失敗してたら残るだけなので
+                }
             }
 
             bool existsErrors = !await printer.SyncMediaAsync(true);
