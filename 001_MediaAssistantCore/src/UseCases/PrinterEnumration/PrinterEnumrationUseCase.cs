@@ -217,6 +217,8 @@ namespace MediaAssistant.Core.UseCases.PrinterEnumration
                 {
                     // The stream on the copy stays open through every check and registration that
                     // uses it, and the copy is deleted only after the stream is disposed.
+                    try
+                    {
                     using (FileStream stream = new FileStream(tmpsrc, FileMode.Open, FileAccess.Read))
                     {
                         string printerEmxSeries = printer.GetEmxSeries(tmpsrc);
@@ -310,6 +312,9 @@ namespace MediaAssistant.Core.UseCases.PrinterEnumration
                         }
                     }
 
+                    }
+                    finally
+                    {
                     // Deletion failures are swallowed so a leftover temp file does not fail the
                     // install.
                     try
@@ -318,6 +323,7 @@ namespace MediaAssistant.Core.UseCases.PrinterEnumration
                     }
                     catch
                     {
+                    }
                     }
                 }
 
