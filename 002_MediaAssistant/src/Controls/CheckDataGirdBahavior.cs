@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Xaml.Behaviors;
@@ -79,9 +80,14 @@ namespace MediaAssistant.Controls
                 return;
             }
 
-            // DataContext can be null or the placeholder new-item row, and then the reflection
-            // calls below fail.
+            // DataContext can be null or the placeholder new-item row, and then there is nothing
+            // to toggle.
             object item = originalContextRow.DataContext;   // Dataitem of Data Grid row
+
+            if (item == null || item == CollectionView.NewItemPlaceholder)
+            {
+                return;
+            }
 
             Type objectType = item.GetType();
 
