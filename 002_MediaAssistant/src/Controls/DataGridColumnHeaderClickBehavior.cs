@@ -22,6 +22,10 @@ namespace MediaAssistant.Controls
             DependencyProperty.RegisterAttached("Command", typeof(ICommand),
             typeof(DataGridColumnHeaderClickBehavior), new PropertyMetadata(null, OnCommandChanged));
 
+        private static readonly DependencyProperty IsHookedProperty =
+            DependencyProperty.RegisterAttached("IsHooked", typeof(bool),
+            typeof(DataGridColumnHeaderClickBehavior), new PropertyMetadata(false));
+
         /// <summary>
         /// 컬럼의 Header에 대한 Command
         /// </summary>
@@ -47,8 +51,9 @@ namespace MediaAssistant.Controls
             // does not add a second handler to the same column.
             List<string> eventAddedColumns = new List<string>();
 
-            if (target is DataGrid dataGrid)
+            if (target is DataGrid dataGrid && !(bool)dataGrid.GetValue(IsHookedProperty))
             {
+                dataGrid.SetValue(IsHookedProperty, true);
                 //데이터그리드가 로딩이 될때까지 기다린 후
                 dataGrid.Loaded += (sender, args) =>
                 {
