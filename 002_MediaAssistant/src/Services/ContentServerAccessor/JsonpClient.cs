@@ -53,26 +53,27 @@ namespace MediaAssistant.Services.ContentServerAccessor
         /// <returns>処理</returns>
         public async Task<string> ExecuteAsync(string path, ApiParam param)
         {
-            // The caller's ApiParam is changed in place by adding the callback key, so reusing it
-            // for a second call makes Dictionary.Add throw on the duplicate key.
+            // The caller's ApiParam is changed in place by setting the callback key; reusing it
+            // for a second call overwrites the same key.
             param = param ?? new ApiParam();
             param.QueryParams = param.QueryParams ?? new System.Collections.Generic.Dictionary<string, string>();
-            param.QueryParams.Add(_callbackQueryName, _functionName);
+            param.QueryParams[_callbackQueryName] = _functionName;
 
             // Any status other than OK gives null instead of an exception, so callers must handle
             // a null string.
-            var response = await this.Client?.ExecuteAsync(path, System.Net.Http.HttpMethod.Get, param);
+            var response = await (this.Client?.ExecuteAsync(path, System.Net.Http.HttpMethod.Get, param)).ConfigureAwait(false);
             if (response.StatusCode == HttpStatusCode.OK)
             {
                 using (var content = response.Content)
                 {
-                    var text = await content.ReadAsStringAsync();
+                    var text = await content.ReadAsStringAsync().ConfigureAwait(false);
                     // This removes every leading "__jsonp_callback__(" and every trailing ')',
                     // e.g. "__jsonp_callback__({...})" becomes "{...}". A trailing semicolon or
                     // whitespace would stop the ')' from being trimmed.
                     return TrimStart(text, _functionName + "(").TrimEnd(')');
                 }
             }
+            response.Dispose();
             return null;
         }
 
@@ -84,8 +85,8 @@ namespace MediaAssistant.Services.ContentServerAccessor
         /// <returns>含まれるコンテンツ文字列</returns>
         public string Execute(string path, ApiParam param)
         {
-            // Blocks on the task, so calling it from a thread with a synchronization context, such
-            // as the WPF UI thread, can deadlock.
+            // Blocks on the task; ExecuteAsync uses ConfigureAwait(false), so its continuations do
+            // not need the calling thread.
             return ExecuteAsync(path, param).Result;
         }
 
