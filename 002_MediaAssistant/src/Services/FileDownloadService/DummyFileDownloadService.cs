@@ -47,18 +47,19 @@ namespace MediaAssistant.Services.FileDownloadService
             using (var client = new System.Net.Http.HttpClient())
             {
                 var response = await client.GetAsync(uri, System.Net.Http.HttpCompletionOption.ResponseContentRead);
+                response.EnsureSuccessStatusCode();
 
                 // ファイル名の指定がない場合はURIのfileパラメータのファイル名でローカルに保存する
                 var fileName = name;
                 if (string.IsNullOrEmpty(fileName))
                 {
                     var url = new Uri(uri);
-                    var dict = System.Uri.UnescapeDataString(url.Query).TrimStart('?').Split('&').Select(
+                    var dict = url.Query.TrimStart('?').Split('&').Select(
                         o =>
                         {
-                            var kv = o.Split('=');
-                            return new { Key = kv[0], Value = kv[1] };
-                        }).ToDictionary(o => o.Key, o => o.Value);
+                            var kv = o.Split(new[] { '=' }, 2);
+                            return new { Key = System.Uri.UnescapeDataString(kv[0]), Value = kv.Length > 1 ? System.Uri.UnescapeDataString(kv[1]) : "" };
+                        }).GroupBy(o => o.Key).ToDictionary(g => g.Key, g => g.First().Value);
 
                     fileName = dict["file"];
                 }
