@@ -50,9 +50,9 @@ namespace MediaAssistant.Tests
         }
 
         [Fact]
-        public void ARepeatedOptionIsRejected()
+        public void ARepeatedOptionTakesItsLastValue()
         {
-            Assert.Throws<ArgumentException>(() => new CommandLineParser(new[] { "-p", "A", "-p", "B" }));
+            Assert.Equal("B", new CommandLineParser(new[] { "-p", "A", "-p", "B" }).Options["-p"]);
         }
 
         [Theory]

@@ -30,7 +30,7 @@ namespace MediaAssistant.Utility
                 if (i < args.Length && !IsOption(args[i]))
                     value = args[i++];
 
-                dict.Add(key, value);
+                dict[key] = value;
             }
             while (i < args.Length);
             return dict;
