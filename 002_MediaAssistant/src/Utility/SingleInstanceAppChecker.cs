@@ -26,7 +26,16 @@ namespace MediaAssistant.Utility
             }
 
             // Mutex取得が出来ない場合は起動済みアプリケーションがある
-            if (!mutex.WaitOne(0, false))
+            bool acquired;
+            try
+            {
+                acquired = mutex.WaitOne(0, false);
+            }
+            catch (AbandonedMutexException)
+            {
+                acquired = true;
+            }
+            if (!acquired)
             {
                 mutex.Close();
                 mutex = null;
