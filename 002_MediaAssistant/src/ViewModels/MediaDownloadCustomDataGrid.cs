@@ -47,6 +47,13 @@ namespace MediaAssistant.ViewModels
                 // The last sort description wins; if none exists, the default has a null
                 // PropertyName and matches only a column with a null SortMemberPath.
                 var sd = collection.SortDescriptions.LastOrDefault();
+                foreach (var other in this.Columns)
+                {
+                    if (other.SortMemberPath != sd.PropertyName)
+                    {
+                        other.SortDirection = null;
+                    }
+                }
                 var c = this.Columns.FirstOrDefault(x => x.SortMemberPath == sd.PropertyName);
                 if (c != null)
                 {
