@@ -794,6 +794,7 @@ namespace MediaAssistant.ViewModels
 
                 this.MediaTypeList = new ObservableCollection<KeyValuePair<int?, string>>(keys.MediaTypes.Select(o => new KeyValuePair<int?, string>(o.ID, o.Name)));
                 this.MediaTypeList.Insert(0, new KeyValuePair<int?, string>(null, Properties.Resources.Str_MainWindow_ComboBox_All));
+                this.SelectedMediaType = this.MediaTypeList.FirstOrDefault();
 
                 // The group list is filled before it is assigned, so bindings see the "All" entry
                 // at index 0 when the property changes.
