@@ -35,9 +35,16 @@ namespace MediaAssistant.ViewModels
             if (view != null)
             {
                 // Only the last sort description is shown. Columns are matched by SortMemberPath,
-                // so a column without a match keeps its current arrow.
+                // so a column without a match has its arrow cleared.
                 var sortField = view.SortDescriptions.LastOrDefault();
-                var column = Columns.FirstOrDefault(x => x.SortMemberPath == sortField.PropertyName);
+                var column = view.SortDescriptions.Count == 0 ? null : Columns.FirstOrDefault(x => x.SortMemberPath == sortField.PropertyName);
+                foreach (var other in Columns)
+                {
+                    if (other != column)
+                    {
+                        other.SortDirection = null;
+                    }
+                }
                 if (column != null)
                 {
                     column.SortDirection = sortField.Direction;
