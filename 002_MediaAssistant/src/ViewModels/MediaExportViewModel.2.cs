@@ -324,7 +324,7 @@ namespace MediaAssistant.ViewModels
                     XElement documentRoot = xtmpdoc.Element("plist");
                     XElement documentRoot1 = documentRoot.Element("LastInputVendorName");
                     XElement documentRoot2 = documentRoot1.Element("value");
-                    documentRoot2.Value = InputVendorName;
+                    documentRoot2.Value = InputVendorName ?? "";
                 }
                 xtmpdoc.Save(parentfolder);
                 // This is a deferred query, re-evaluated on each use, so it reflects the check
