@@ -363,7 +363,7 @@ namespace MediaAssistant.ViewModels
                 }
                 else
                 {
-                    settingXml.Element("plist").Element("LastInputVendorName").Element("value").Value = InputVendorName;
+                    settingXml.Element("plist").Element("LastInputVendorName").Element("value").Value = InputVendorName ?? "";
                 }
 
                 settingXml.Save(settingPlistPath);
