@@ -35,7 +35,7 @@ namespace MediaAssistant.ViewModels
         {
             // UseCaseがEmxPrinterのドライバ接続状態を知り、実施できるUseCaseを変更する等しなければならず、その確認用。
             // 本来はこうではないが。。暫定対応
-            if(!SelectedPrinter.IsDriverSupported && isActive) return;
+            if(SelectedPrinter != null && !SelectedPrinter.IsDriverSupported && isActive) return;
         }
 
         bool isWorking;
