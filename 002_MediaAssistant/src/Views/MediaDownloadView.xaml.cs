@@ -39,6 +39,7 @@ namespace MediaAssistant.Views
         {
             headerCheckBox = FindHeaderCheckBox(dgSearchResult);
             // The key handler is attached to each row as its container is generated.
+            dgSearchResult.LoadingRow -= DgSearchResult_LoadingRow;
             dgSearchResult.LoadingRow += DgSearchResult_LoadingRow;
         }
 
@@ -245,6 +246,7 @@ namespace MediaAssistant.Views
 
         private void DgSearchResult_LoadingRow(object? sender, DataGridRowEventArgs e)
         {
+            e.Row.KeyUp -= DataGrid_KeyUp;
             e.Row.KeyUp += DataGrid_KeyUp;
         }
         private void DataGrid_KeyUp(object? sender, KeyEventArgs e)
