@@ -84,9 +84,9 @@ namespace MediaAssistant.Views
 
         private void CheckBox_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
-            // The row that was clicked is taken to be the grid's selected item. With no selection,
-            // no record changes and the export button is not re-evaluated.
-            var selectedMedia = this.ExportDataGrid.SelectedItem as MediaRecord;
+            // The row that was clicked is taken from the check box's DataContext. Without a record
+            // there, no record changes and the export button is not re-evaluated.
+            var selectedMedia = (sender as FrameworkElement)?.DataContext as MediaRecord;
 
             if (selectedMedia == null)
             {
@@ -133,7 +133,7 @@ namespace MediaAssistant.Views
         }
         private void CheckBox_Unchecked(object sender, System.Windows.RoutedEventArgs e)
         {
-            var selectedMedia = this.ExportDataGrid.SelectedItem as MediaRecord;
+            var selectedMedia = (sender as FrameworkElement)?.DataContext as MediaRecord;
 
             if (selectedMedia is null)
             {
