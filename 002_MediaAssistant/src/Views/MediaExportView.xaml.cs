@@ -301,6 +301,7 @@ namespace MediaAssistant.Views
 
         private void ExportDataGrid_LoadingRow(object? sender, DataGridRowEventArgs e)
         {
+            e.Row.KeyUp -= DataGrid_KeyUp;
             e.Row.KeyUp += DataGrid_KeyUp;
         }
 
