@@ -23,8 +23,9 @@ namespace MediaAssistant.Printers.Converters
 		{
 			var param = parameter as string;
 			if (string.IsNullOrEmpty(param)) return DependencyProperty.UnsetValue;
-			// Called when a button becomes checked or unchecked alike, so an unchecked button also
-			// writes its member unless the binding ignores that case.
+			// Called when a button becomes checked or unchecked alike; only a checked button
+			// writes its member.
+			if (!true.Equals(value)) return Binding.DoNothing;
 			return Enum.Parse(targetType, param);
 		}
 	}
