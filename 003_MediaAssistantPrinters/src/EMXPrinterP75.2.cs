@@ -229,6 +229,12 @@ namespace MediaAssistant.Printers
         public override Result<EmxPrinterError, CPBCommon> GetEmxMechaParam(uint emxId)
         {
             var result = EmxSdk.GetEMXInfo(Series, emxId, out EMX_INFO_1[] infos);
+            // The result checked here is from the first EMX_INFO_1 lookup only. The profile and
+            // mecha parameter lookups below are not checked.
+            if (result != EMXResult.OK)
+            {
+                return Result.New(EmxPrinterError.GetMedia, (CPBCommon)null);
+            }
             EmxSdk.GetEMXInfo(Series, emxId, out EMX_PROFILE_INFO_1[] profileInfos);
             var emxInfo = infos[0];
             var recommendPmi = emxInfo.recommend_pmi;
@@ -264,14 +270,6 @@ namespace MediaAssistant.Printers
                 // index 0, and the buffer is not cleared first. So if the old content was longer
                 // than the new path, its tail stays after the new path.
                 profilePath.Value.path.CopyTo(mechaParam.IccProfile, 0);
-            }
-
-            // The result checked here is from the first EMX_INFO_1 lookup only. The profile and
-            // mecha parameter lookups above are not checked, and infos[0] has already been read by
-            // this point.
-            if (result != EMXResult.OK)
-            {
-                return Result.New(EmxPrinterError.GetMedia, (CPBCommon)null);
             }
 
             return Result.New(EmxPrinterError.NoError, (CPBCommon)mechaParam);
