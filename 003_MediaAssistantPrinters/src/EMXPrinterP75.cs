@@ -240,6 +240,11 @@ namespace MediaAssistant.Printers
             var result = EmxSdk.GetEMXInfo(Series, emxId, out EMX_INFO_1[] emxInfos);
             EmxSdk.GetEMXInfo(Series, emxId, out EMX_PROFILE_INFO_1[] profiles);
 
+            if (result != EMXResult.SC_EMX_INFO_OK)
+            {
+                return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.ConvertInfoError, null);
+            }
+
             var recommendPmi = emxInfos[0].recommend_pmi;
             EMX_PROFILE_INFO_1? profileInfo = null;
 
@@ -289,11 +294,6 @@ namespace MediaAssistant.Printers
                 // The path bytes are copied from index 0 without clearing, so bytes beyond a
                 // shorter path stay as they were.
                 profileInfo.Value.path.CopyTo(emxMechaParam.IccProfile, 0);
-            }
-
-            if (result != EMXResult.SC_EMX_INFO_OK)
-            {
-                return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.ConvertInfoError, null);
             }
 
             return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.OK, emxMechaParam);
