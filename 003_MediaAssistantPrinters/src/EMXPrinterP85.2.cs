@@ -282,6 +282,11 @@ namespace MediaAssistant.Printers
         {
             MediaAssistant.Printers.SDK.EMX_INFO_1[] emxInfoList;
             var result = MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, emxId, out emxInfoList);
+            // Success depends only on the first lookup of the EMX info list.
+            if (result != EMXResult.OK)
+            {
+                return Result.New(EmxPrinterError.GetMedia, default(CPBCommon));
+            }
             MediaAssistant.Printers.SDK.EMX_PROFILE_INFO_1[] profileInfoList;
             MediaAssistant.Printers.SDK.EmxSdk.GetEMXInfo(Series, emxId, out profileInfoList);
 
@@ -313,11 +318,6 @@ namespace MediaAssistant.Printers
                 profile.path.CopyTo(mechaParam.IccProfile, 0);
             }
 
-            // Success depends only on the first lookup of the EMX info list.
-            if (result != EMXResult.OK)
-            {
-                return Result.New(EmxPrinterError.GetMedia, default(CPBCommon));
-            }
             return Result.New(EmxPrinterError.NoError, mechaParam as CPBCommon);
         }
         public override async Task<Result<EmxPrinterError, uint?>> EditMediaAsync(
