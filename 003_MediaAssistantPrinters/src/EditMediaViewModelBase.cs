@@ -271,7 +271,7 @@ namespace MediaAssistant.Printers
         /// </summary>
         public static ValidationResult ValidateMediaName(string value, ValidationContext context)
         {
-            if (value != null && string.IsNullOrWhiteSpace(value))
+            if (string.IsNullOrWhiteSpace(value))
             {
                 return new ValidationResult(null);
             }
