@@ -406,7 +406,7 @@ namespace MediaAssistant.Printers
     /// </summary>
     public async Task<EmxPrinterError> DeleteEmxMediaAsync(string emxSeries, uint emxId)
     {
-      EmxSdk.RemoveEMX(emxSeries, emxId);
+      if (EmxSdk.RemoveEMX(emxSeries, emxId) != EMXResult.OK) return EmxPrinterError.Unknown;
       return EmxPrinterError.NoError ;
     }
 
@@ -629,9 +629,9 @@ namespace MediaAssistant.Printers
         }
         nowGroup = mediaRecord.Group;
       }
-      // User media of the last group are flushed here. User media whose group matches no standard
-      // group are never added in this loop.
-      foreach (var user in userMediaList.Where(user => user.Group == nowGroup))
+      // User media of the last group, and those whose group matches no standard group, are added
+      // here.
+      foreach (var user in userMediaList.Where(user => !result.Contains(user)))
       {
         result.Add(user);
       }
@@ -642,8 +642,8 @@ namespace MediaAssistant.Printers
           // すでに登録されているメディアでない場合だけ(登録済みのメディアはユーザーorストアのバンクにすでに含まれている)
           if (result?.FirstOrDefault(o => o.ID == emxInfo.ID) != null) continue;
           var data = GetEmxMechaParam(emxInfo.ID);
-          // The error from GetEmxMechaParam is not checked here, so a failed lookup passes its
-          // Value on as it is.
+          // A failed lookup from GetEmxMechaParam is skipped, so no record is built for it.
+          if (data.Error != EmxPrinterError.NoError) continue;
           MediaRecord mediaRecord = CreateMediaRecord(data.Value, emxInfo, false);
           mediaRecord.IsUnregisteredOnPrinter = true;
           result.Add(mediaRecord);
@@ -702,7 +702,7 @@ namespace MediaAssistant.Printers
         }
         nowGroup = mediaRecord.Group;
       }
-      foreach (var user in userMediaList.Where(user => user.Group == nowGroup))
+      foreach (var user in userMediaList.Where(user => !result.Contains(user)))
       {
         result.Add(user);
       }
@@ -715,6 +715,7 @@ namespace MediaAssistant.Printers
           if (result?.FirstOrDefault(o => o.ID == emxInfo.ID) != null) continue;
 
           var data = GetEmxMechaParam(emxInfo.ID);
+          if (data.Error != EmxPrinterError.NoError) continue;
           MediaRecord mediaRecord = CreateMediaRecord(data.Value, emxInfo, false);
           mediaRecord.IsUnregisteredOnPrinter = true;
           result.Add(mediaRecord);

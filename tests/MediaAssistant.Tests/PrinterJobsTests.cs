@@ -138,6 +138,26 @@ namespace MediaAssistant.Tests
         }
 
         [Fact]
+        public async Task Media_list_shows_the_user_media_of_a_printer_without_standard_media()
+        {
+            var config = Path.Combine(_dir, "bare.txt");
+            File.WriteAllLines(config, new[]
+            {
+                "printer|Studio A|SC-P7500 Series|A000000001|1",
+                Media(StdP75, 10001, typeof(MechaParamP75), "Photo Paper Gloss"),
+                "printer|Bare|SC-P7500 Series|K000000010|1",
+            });
+            Environment.SetEnvironmentVariable("MA_PRINTER_STUB_CONFIG", config);
+            Assert.Equal(2, PrinterStub_Reset());
+            var items = await StartAsync();
+            var bare = Printer(items, "Bare");
+
+            var id = await CopyToPrinterAsync(bare, new ObservableCollection<IEmxPrinter>(items.Select(o => o.Printer)), StdP75);
+
+            Assert.False((await RecordAsync(bare, id)).IsUnregisteredOnPrinter);
+        }
+
+        [Fact]
         public async Task Export_writes_a_media_file_that_the_other_printer_imports()
         {
             var items = await StartAsync();
