@@ -606,10 +606,6 @@ namespace MediaAssistant.Printers
             {
                 return EmxPrinterError.OtherPrinter;
             }
-            if (!this.CheckValidICCProfileSetting(emxCPB.MediaID))
-            {
-                return EmxPrinterError.UseOnlyKadenz;
-            }
 
             // Null means the SDK reported NoData for the ID or for its ink densities, and that
             // becomes FudaInoperativeInstaller. Other SDK failures throw InvalidOperationException
@@ -619,6 +615,10 @@ namespace MediaAssistant.Printers
             if (info == null)
             {
                 return EmxPrinterError.FudaInoperativeInstaller;
+            }
+            if (!this.CheckValidICCProfileSetting(emxCPB.MediaID))
+            {
+                return EmxPrinterError.UseOnlyKadenz;
             }
             if (SDK.EmxSdk.GetEMXType(Series, info.ID) == SDK.EMX_TYPE.EPML_Kadenz)
             {
@@ -700,9 +700,12 @@ namespace MediaAssistant.Printers
         /// <returns>Error code</returns>
         public async Task<EmxPrinterError> DeleteEmxMediaAsync(string emxSeries, uint emxId)
         {
-            // The SDK result is not inspected and NoError is always returned. Nothing on the
+            // A failed SDK removal is reported as UnknownError. Nothing on the
             // printer is touched.
-            SDK.EmxSdk.RemoveEMX(emxSeries, emxId);
+            if (SDK.EmxSdk.RemoveEMX(emxSeries, emxId) != SDK.EMXResult.Success)
+            {
+                return EmxPrinterError.UnknownError;
+            }
             return EmxPrinterError.NoError;
         }
 
@@ -1053,9 +1056,9 @@ namespace MediaAssistant.Printers
 
             }
 
-            // The user rows of the last group have no later group change to trigger them, so they
-            // are added after the loop.
-            foreach(var localRecord in userMediaRecords.Where(user => user.Group == nowGroup))
+            // The user rows of the last group have no later group change to trigger them, so they,
+            // and any user rows not yet placed, are added after the loop.
+            foreach(var localRecord in userMediaRecords.Where(user => !sourceLocalMediaRecords.Contains(user)))
             {
                 // もしくり残しがあったら処理
                 sourceLocalMediaRecords.Add(localRecord);
@@ -1071,6 +1074,7 @@ namespace MediaAssistant.Printers
                         !ignoreMediaIds.Contains(emxInfo.ID))
                     {
                         var mechaParamResult = this.GetEmxMechaParam(emxInfo.ID);
+                        if (mechaParamResult.Error != EmxPrinterError.NoError) continue;
                         var record = CreateMediaRecord(mechaParamResult.Value, emxInfo, false);
                         record.IsUnregisteredOnPrinter = true;
                         sourceLocalMediaRecords.Add(record);
@@ -1165,8 +1169,9 @@ namespace MediaAssistant.Printers
 
             }
 
-            // Adds the user rows of the final group, which no later change would trigger.
-            foreach (var localRecord in userMediaRecords.Where(user => user.Group == nowGroup))
+            // Adds the user rows of the final group, which no later change would trigger, and any
+            // user rows not yet placed.
+            foreach (var localRecord in userMediaRecords.Where(user => !sourceLocalMediaRecords.Contains(user)))
             {
                 // もしくり残しがあったら処理
                 sourceLocalMediaRecords.Add(localRecord);
@@ -1181,6 +1186,7 @@ namespace MediaAssistant.Printers
                         !ignoreMediaIds.Contains(emxInfo.ID))
                     {
                         var mechaParamResult = this.GetEmxMechaParam(emxInfo.ID);
+                        if (mechaParamResult.Error != EmxPrinterError.NoError) continue;
                         var record = CreateMediaRecord(mechaParamResult.Value, emxInfo, false);
                         record.IsUnregisteredOnPrinter = true;
                         sourceLocalMediaRecords.Add(record);
