@@ -181,7 +181,9 @@ namespace MediaAssistant.Printers
             // Only the first element is used, and a successful query is assumed to return at least
             // one.
             var standardMechaParam = result.Value[0];
+            var isPrintersGenuine = standardMechaParam.IsPrintersGenuineMedia;
             SetStandardMediaMechaParamFromEmx(ref standardMechaParam);
+            standardMechaParam.IsPrintersGenuineMedia = isPrintersGenuine;
 
             return Result.New(EmxPrinterError.NoError, (CPBCommon)standardMechaParam);
         }
