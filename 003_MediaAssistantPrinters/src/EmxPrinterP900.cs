@@ -173,7 +173,9 @@ namespace MediaAssistant.Printers
             }
 
             var standardMechaParam = queryResult.Value[0];
+            var isPrintersGenuineMedia = standardMechaParam.IsPrintersGenuineMedia;
             SetStandardMediaMechaParamFromEmx(ref standardMechaParam);
+            standardMechaParam.IsPrintersGenuineMedia = isPrintersGenuineMedia;
 
             return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.Success, standardMechaParam);
         }
