@@ -717,7 +717,7 @@ public static class EmxSdk
         if (result != EMXResult.OK)
             return result;
 
-        var buffer = new byte[length - 1];
+        var buffer = new byte[length];
 
         result = GetMMSWorkingPath(buffer, ref length);
 
