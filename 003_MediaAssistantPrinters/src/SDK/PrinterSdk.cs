@@ -424,9 +424,9 @@ public static class PrinterSdk
         UInt32 in_sourceID,
         CPBCommon in_media)
     {
-        // Only the UTF-8 bytes of the name are passed. One buffer is built once and shared by
-        // whichever case matches.
-        byte[] printer_buf = Encoding.UTF8.GetBytes(in_printerName);
+        // Only the UTF-8 bytes of the name, followed by a terminating zero, are passed. One buffer
+        // is built once and shared by whichever case matches.
+        byte[] printer_buf = Encoding.UTF8.GetBytes(in_printerName).Concat(new byte[] { 0 }).ToArray();
         switch (in_media)
         {
             case MechaParamP75 media:
@@ -742,7 +742,7 @@ public static class PrinterSdk
     public static Int32 EP_OpenPrinter(
         String in_printerName)
     {
-        byte[] printer_buf = Encoding.UTF8.GetBytes(in_printerName);
+        byte[] printer_buf = Encoding.UTF8.GetBytes(in_printerName).Concat(new byte[] { 0 }).ToArray();
         return EP_OpenPrinter(printer_buf, EP_OpenType.PrinterName);
     }
 
