@@ -77,22 +77,24 @@ namespace MediaAssistant.Printers.Services.MediaSyncService
                     FileName = this.ConvertToolPath,
                     Arguments = $"/P \"{this.QueueName}\"",
                     Verb = "RunAs",
-                    UseShellExecute = false
+                    UseShellExecute = true
                 };
 
                 // The queue name is quoted so that names containing spaces reach the tool as a
                 // single argument.
                 logger.Info($"Run ConvertTool: {psi.FileName} {psi.Arguments}");
-                var p = Process.Start(psi);
-                // Blocks until the tool exits, so the synchronous version must not run on the UI
-                // thread; SyncMediaAsync runs it on a worker thread instead.
-                p.WaitForExit();
-                logger.Info($"Run ConvertTool: p.ExitCode={p.ExitCode}");
-
-                // Any nonzero exit code counts as a failed sync.
-                if (p.ExitCode != 0)
+                using (var p = Process.Start(psi))
                 {
-                    return false;
+                    // Blocks until the tool exits, so the synchronous version must not run on the UI
+                    // thread; SyncMediaAsync runs it on a worker thread instead.
+                    p.WaitForExit();
+                    logger.Info($"Run ConvertTool: p.ExitCode={p.ExitCode}");
+
+                    // Any nonzero exit code counts as a failed sync.
+                    if (p.ExitCode != 0)
+                    {
+                        return false;
+                    }
                 }
             }
             catch(Exception e)
