@@ -115,12 +115,12 @@ namespace MediaAssistant.Printers.Services.MediaSyncService
                     FileName = ConvertToolPath,
                     Arguments = args,
                     Verb = "RunAs",
-                    UseShellExecute = false
+                    UseShellExecute = true
                 };
 
                 logger.Info(string.Format("Run ConvertTool: {0} {1}", psInfo.FileName, psInfo.Arguments));
 
-                var p = Process.Start(psInfo);
+                using var p = Process.Start(psInfo);
                 p.WaitForExit();
                 logger.Info(string.Format("Run ConvertTool: p.ExitCode={0}", p.ExitCode));
                 if (p.ExitCode != 0) {
