@@ -18,9 +18,9 @@ namespace MediaAssistant.Printers.Services.MediaSyncService
             {
                 return new MediaSyncService(queueName);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                logger.Error("EMXConv not found.", nameof(MediaSyncService));
+                logger.Error($"Failed to create media sync service for queue '{queueName}': {ex}", nameof(MediaSyncService));
             }
             return null;
         }
