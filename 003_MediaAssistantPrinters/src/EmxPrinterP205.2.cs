@@ -201,12 +201,13 @@ namespace MediaAssistant.Printers
     {
       EMX_INFO_1[] emxInfo;
       EMXResult res = EmxSdk.GetEMXInfo(Series, emxId, out emxInfo);
+      // Success depends only on the first lookup; the profile and detail lookups are not checked.
+      if (res != EMXResult.OK)
+        return Result.New(EmxPrinterError.NotFound, null as CPBCommon);
 
       EMX_PROFILE_INFO_1[] profileInfo;
       EmxSdk.GetEMXInfo(Series, emxId, out profileInfo);
 
-      // Runs before res is checked, so emxInfo must hold at least one entry even when the lookup
-      // fails.
       EMX_INFO_1 emxInfoItem = emxInfo[0];
       var recommendPmi = emxInfoItem.recommend_pmi;
       EMX_PROFILE_INFO_1? profileItem = null;
@@ -226,9 +227,6 @@ namespace MediaAssistant.Printers
         profileItem.Value.path.CopyTo(emxInfoDetailItem.IccProfile, 0);
       }
 
-      // Success depends only on the first lookup; the profile and detail lookups are not checked.
-      if (res != EMXResult.OK)
-        return Result.New(EmxPrinterError.NotFound, null as CPBCommon);
       return Result.New(EmxPrinterError.NoError, emxInfoDetailItem as CPBCommon);
     }
 
