@@ -244,6 +244,12 @@ namespace MediaAssistant.Printers
         {
             //parameters
             var result = EmxSdk.GetEMXInfo(Series, emxId, out EMX_INFO_1[] emxInfo);
+            // Only the first read, of the EMX_INFO_1 data, decides success. The profile and
+            // parameter reads don't change the returned error.
+            if (result != EMXResult.OK)
+            {
+                return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.SDKError, null);
+            }
             EmxSdk.GetEMXInfo(Series, emxId, out EMX_PROFILE_INFO_1[] profileInfo);
             var info = emxInfo[0];
 
@@ -269,16 +275,7 @@ namespace MediaAssistant.Printers
             if (profile != null)
                 profile.Value.path.CopyTo(tempParam.IccProfile, 0);
 
-            // Only the first read, of the EMX_INFO_1 data, decides success. The profile and
-            // parameter reads don't change the returned error.
-            if (result != EMXResult.OK)
-            {
-                return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.SDKError, null);
-            }
-            else
-            {
-                return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.Success, tempParam);
-            }
+            return Result.New<EmxPrinterError, CPBCommon>(EmxPrinterError.Success, tempParam);
         }
 
         public async override Task<Result<EmxPrinterError, uint?>>
