@@ -296,9 +296,8 @@ namespace MediaAssistant.Printers {
         /// ValidateMediaName
         /// </summary>
         public static new System.ComponentModel.DataAnnotations.ValidationResult ValidateMediaName(string value, System.ComponentModel.DataAnnotations.ValidationContext context) {
-            // A whitespace-only name fails. A null name skips this check, and GetBytes(null) below
-            // then throws.
-            if (value != null && string.IsNullOrWhiteSpace(value)) {
+            // A null, empty or whitespace-only name fails.
+            if (string.IsNullOrWhiteSpace(value)) {
                 return new System.ComponentModel.DataAnnotations.ValidationResult((string)null);
             }
             
