@@ -11,15 +11,14 @@ namespace MediaAssistant.Printers.Services.MediaSyncService
 
         public IMediaSyncService Create(String queueName)
         {
-            // Construction fails when the conversion tool cannot be found, and that failure is
-            // logged once here.
+            // A failed construction, such as a missing conversion tool, is logged once here.
             try
             {
                 return new MediaSyncService(queueName);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                logger.Error("EMXConv not found.", "MediaSyncService");
+                logger.Error($"Failed to create media sync service for queue '{queueName}': {ex}", "MediaSyncService");
             }
             // Callers get null instead of an exception when no tool is available for the queue.
             return null;
