@@ -436,6 +436,7 @@ namespace MediaAssistant.ViewModels
                 // the insertion through the collection's change event, not through a property
                 // change.
                 MediaTypeList.Insert(0, new KeyValuePair<int?, string>(null, Resources.Str_MainWindow_ComboBox_All));
+                SelectedMediaType = MediaTypeList.FirstOrDefault();
 
                 //メディアグループリスト
                 ObservableCollection<KeyValuePair<int?, string>> source0 = new ObservableCollection<KeyValuePair<int?, string>>(keys.MediaGroup.Select(o => new KeyValuePair<int?, string>(o.ID, o.Name)));
