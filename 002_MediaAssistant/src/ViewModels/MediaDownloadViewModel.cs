@@ -734,10 +734,10 @@ namespace MediaAssistant.ViewModels
             MediaVendorList.Insert(0, new KeyValuePair<int?, string>(null, Resources.Str_MainWindow_ComboBox_All));
             SelectedVendor = MediaVendorList.FirstOrDefault((o) => o.Key == MivolixVendorID);
 
-            // The type list is rebuilt, but its selection is not set here, so SelectedMediaType
-            // keeps its previous pair.
+            // The type list is rebuilt and its selection is reset to All.
             MediaTypeList = new ObservableCollection<KeyValuePair<int?, string>>(x.MediaTypes.Select(o => new KeyValuePair<int?, string>(o.ID, o.Name)));
             MediaTypeList.Insert(0, new KeyValuePair<int?, string>(null, Resources.Str_MainWindow_ComboBox_All));
+            SelectedMediaType = MediaTypeList.FirstOrDefault();
 
             // The group list is completed, All entry included, before it is assigned; the
             // selection is then reset to All.
