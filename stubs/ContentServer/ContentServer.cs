@@ -1,6 +1,6 @@
 // Stand-in for the vendor's content server (the address in Settings.Default.ContentServerUri),
 // which cannot be reached from here. It answers, on 127.0.0.1 only, the requests that
-// 002_MediaAssistant/src/Services/ContentServerAccessor sends and serves the media files its
+// MediaAssistant/src/Services/ContentServerAccessor sends and serves the media files its
 // records point to:
 //   .../media?printer=P1,P2&callback=F       query keys (vendors, media types, media groups)
 //   .../search?printer=..&country=..&region=..&locale=..&category=..&sub_category=..
