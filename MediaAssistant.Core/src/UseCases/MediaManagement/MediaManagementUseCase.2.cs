@@ -804,12 +804,6 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                         }
                     }
                 }
-                // The temp file is deleted after the using block closes its stream.
-                try
-                {
-                    File.Delete(tmpsrc);
-                }
-                catch { }
                 switch (ret)
                 {
                     case EmxPrinterError.NotSupportedMedia:

@@ -968,18 +968,6 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
                     }
                 }
 
-                try
-                {
-                    // Deletion is reached only when the using block finishes without returning,
-                    // and a failure here is ignored.
-                    File.Delete(emxfile);
-                }
-                catch
-                {
-                    // 失敗してたら残るだけなので
-                    // 処理は止めない
-                }
-
                 // Unlike ImportMediaAsync, ServerConnection is not listed and ends as ImportError,
                 // while MediaUnmatch and AllICCProfileMissing have their own codes.
                 switch (ret)
