@@ -239,8 +239,8 @@ namespace MediaAssistant.Printers {
                 var cmyk2rgb = group.FirstOrDefault(o => o.Type == Core.Entities.ProfileTypes.CMYK2RGB);
                 EditProfileInfoList.Add(new EditProfileInfo {
                     PMI = group.Key,
-                    RGBPforile = rgb ?? new Core.Entities.IccProfileInfo(group.Key, Core.Entities.ProfileTypes.RGB, "", cmyk.ModeName),
-                    CMYKPforile=cmyk ?? new Core.Entities.IccProfileInfo(group.Key, Core.Entities.ProfileTypes.CMYK, "", rgb.ModeName),
+                    RGBPforile = rgb ?? new Core.Entities.IccProfileInfo(group.Key, Core.Entities.ProfileTypes.RGB, "", cmyk?.ModeName ?? cmyk2rgb.ModeName),
+                    CMYKPforile=cmyk ?? new Core.Entities.IccProfileInfo(group.Key, Core.Entities.ProfileTypes.CMYK, "", rgb?.ModeName ?? cmyk2rgb.ModeName),
                     CMYK2RGBPforile = cmyk2rgb ?? new Core.Entities.IccProfileInfo(group.Key, Core.Entities.ProfileTypes.CMYK2RGB, "", rgb?.ModeName ?? cmyk?.ModeName)
                 });
             }

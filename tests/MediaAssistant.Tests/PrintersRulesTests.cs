@@ -70,11 +70,11 @@ namespace MediaAssistant.Tests
             AssertRoundTrip<PrinterMediaInfoP205>();
         }
 
-        static EditMediaP900ViewModel NewP900ViewModel()
+        static EditMediaP900ViewModel NewP900ViewModel(ProfileTypes profileType = ProfileTypes.RGB)
         {
             var emx = new EmxInfo(7, "SC-P900 Series", "emx", "a.emx", "/tmp/a.emx", DateTime.UtcNow, "", "", "", "Media",
                 false, 0, 0, DateTime.UtcNow);
-            var profiles = new[] { new IccProfileInfo(1, ProfileTypes.RGB, "/tmp/rgb.icc", "Mode") };
+            var profiles = new[] { new IccProfileInfo(1, profileType, "/tmp/rgb.icc", "Mode") };
             var mecha = new PrinterMediaInfoP900 { DryTime = 5, MediaName = "Media" };
             return new EditMediaP900ViewModel(emx, profiles, mecha, null);
         }
@@ -96,6 +96,14 @@ namespace MediaAssistant.Tests
             var vm = NewP900ViewModel();
             vm.DryTime = "abc";
             Assert.Equal("5", vm.DryTime);
+        }
+
+        [Fact]
+        public void EditViewModelOpensForAProfileGroupHoldingOnlyACmyk2RgbProfile()
+        {
+            var vm = NewP900ViewModel(ProfileTypes.CMYK2RGB);
+            Assert.Equal("", vm.RGBProfilePath);
+            Assert.Equal("", vm.CMYKProfilePath);
         }
     }
 }
