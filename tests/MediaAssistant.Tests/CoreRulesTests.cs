@@ -25,7 +25,7 @@ namespace MediaAssistant.Tests
                 "", file, "", type, 0);
 
         [Fact]
-        public void ExportPathListNamesFilesPerQueueVendorAndMediaWithTheExtensionTheProfilesAllow()
+        public async Task ExportPathListNamesFilesPerQueueVendorAndMediaWithTheExtensionTheProfilesAllow()
         {
             var save = new Mock<ISaveFileService>();
             save.Setup(s => s.SelectFolder(null)).Returns("/out");
@@ -43,6 +43,11 @@ namespace MediaAssistant.Tests
 
             // Folder first, then the records in the reversed order ExportMultipleMediaAsync pops them.
             Assert.Equal(new[] { "/out", "Queue_Vendor_Canvas.emy2", "Queue_Vendor_Matte.emy2", "Queue_Vendor_Photo_Gloss.emx" }, paths);
+            Assert.All(list, r => Assert.Equal("Vendor", r.Vendor));
+
+            // With no vendor entered, each record keeps its own vendor, as a single export does.
+            Assert.Equal(paths, UseCase(save.Object).MakeExportPathList(printer.Object, list, ""));
+            await UseCase(save.Object).ExportMultipleMediaAsync(printer.Object, list, "", paths);
             Assert.All(list, r => Assert.Equal("Vendor", r.Vendor));
 
             save.Setup(s => s.SelectFolder(null)).Returns((string)null);

@@ -461,9 +461,9 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             while (stack.Count > 0)
             {
                 var item = stack.Peek();
-                // This overwrites each record's Vendor in place, so the caller's objects carry the
-                // new vendor afterwards.
-                item.Vendor = vendorName;
+                // A vendor that was entered overwrites each record's Vendor in place, so the caller's
+                // objects carry the new vendor afterwards; with none, the record keeps its own.
+                item.Vendor = string.IsNullOrEmpty(vendorName) ? item.Vendor : vendorName;
                 string emxType = ".emy2";
                 // Unlike ExportMediaAsync, only EMYv2 is fixed to .emy2 here. EMY follows the ICC
                 // profile check.
@@ -519,7 +519,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             while (exportList.Count > 0)
             {
                 var exportMedia = exportList.Peek();
-                exportMedia.Vendor = vendorName;
+                exportMedia.Vendor = string.IsNullOrEmpty(vendorName) ? exportMedia.Vendor : vendorName;
                 // Throws if filePathList has fewer names than the list has items.
                 var path = Path.Combine(filePathList[0], filePathList[i++]);
                 try

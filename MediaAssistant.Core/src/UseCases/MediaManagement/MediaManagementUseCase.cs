@@ -501,9 +501,9 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             while (exportList.Count > 0)
             {
                 var exportMedia = exportList.Peek();
-                // This overwrites Vendor on the caller's records, even when vendorName is null or
-                // empty.
-                exportMedia.Vendor = vendorName;
+                // A vendor that was entered overwrites Vendor on the caller's records; when
+                // vendorName is null or empty, each record keeps its own, as in the single export.
+                exportMedia.Vendor = string.IsNullOrEmpty(vendorName) ? exportMedia.Vendor : vendorName;
                 var extention = ".emy2";
                 // Unlike the single export, only EMYv2 forces .emy2 here; EMY records go through
                 // the ICC profile check.
@@ -565,7 +565,7 @@ namespace MediaAssistant.Core.UseCases.MediaManagement
             while (exportList.Count > 0)
             {
                 var exportMedia = exportList.Peek();
-                exportMedia.Vendor = vendorName;
+                exportMedia.Vendor = string.IsNullOrEmpty(vendorName) ? exportMedia.Vendor : vendorName;
                 // For input [A, B, C], the stack yields C, B, A, and MakeExportPathList produced
                 // [folder, nameC, nameB, nameA], so C is joined with index 1.
                 var exportPath = Path.Combine(filePathList[0], filePathList[numberOfPath++]);
